@@ -1,0 +1,8 @@
+namespace Allevex.Mobile.Service.Alarm
+{
+    public interface IAlarmService
+    {
+        void Start();
+        void Stop();
+    }
+}

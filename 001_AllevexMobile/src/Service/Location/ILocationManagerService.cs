@@ -1,0 +1,8 @@
+namespace Allevex.Mobile.Service.Location
+{
+    public interface ILocationManagerService
+    {
+        void Start();
+        void Stop();
+    }
+}

@@ -1,0 +1,7 @@
+namespace Allevex.Mobile.Service.Notification
+{
+    public interface INotificationService
+    {
+        void ProcessNotification(NotificationMethodEnum methodId);
+    }
+}

@@ -1,0 +1,50 @@
+using System;
+
+namespace Allevex.Mobile.Services.DeviceGroup.Model
+{
+    public class LocationHistoryEntryModel
+    {
+        public Guid DeviceId { get; set; }
+        public decimal Lat { get; set; }
+        public decimal Lng { get; set; }
+        public DateTime? FromTime { get; set; }
+        public DateTime? ToTime { get; set; }
+
+        /// <summary>
+        /// An entry with no end time is still ongoing, so it shows "now".
+        /// </summary>
+        public string ToTimeLabel => ToTime.HasValue ? ToTime.Value.ToLocalTime().ToString("HH:mm") : i18n.Global.Now;
+        public string Label
+        {
+            get
+            {
+                if(IsLatest)
+                {
+                    if(FromTime.HasValue)
+                    {
+                        // This compares the UTC date, so near midnight it can differ from the
+                        // local day shown.
+                        if (FromTime.Value.Date == DateTime.UtcNow.Date)
+                            return string.Format(i18n.Global.NearSince, Place, FromTime.Value.ToLocalTime().ToString("HH:mm"));
+                        // Entries from earlier days include the weekday, for example "Monday
+                        // 14:05".
+                        return string.Format(i18n.Global.NearSince, Place, FromTime.Value.ToLocalTime().ToString("dddd HH:mm"));
+
+                    }
+                    return string.Format(i18n.Global.NearSinceToday, Place);
+                } else
+                {
+                    // This requires both FromTime and ToTime on every entry that is not the
+                    // latest.
+                    return string.Format(i18n.Global.NearFromTo,
+                        Place, 
+                        FromTime.Value.ToLocalTime().ToString("HH:mm"),
+                        ToTime.Value.ToLocalTime().ToString("HH:mm"));
+                }
+            }
+        }
+        public int BatteryLevel { get; set; }
+        public string Place { get; set; }
+        public bool IsLatest { get; set; }
+    }
+}
