@@ -44,7 +44,7 @@ namespace Allevex.Mobile
             // such as "///LandingPage/JoinFamilyPage".
             Routing.RegisterRoute("JoinFamilyPage", typeof(JoinFamilyPage));
             Routing.RegisterRoute("PackagesPage", typeof(PackagesPage));
-            Routing.RegisterRoute("JoinNowPage", typeof(JoinNowPage));
+            Routing.RegisterRoute("JoinNowPage", typeof(JoinNow));
             Routing.RegisterRoute("NameDevicePage", typeof(NameDevicePage));
             Routing.RegisterRoute("LocationHistoryPage", typeof(LocationHistoryPage));
             Routing.RegisterRoute("ShareFamilyCodePage", typeof(ShareFamilyCodePage));

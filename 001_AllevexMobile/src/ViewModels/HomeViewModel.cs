@@ -361,7 +361,7 @@ namespace Allevex.Mobile.ViewModels
         public async Task ViewDevice(DeviceModel device)
         {
             _firebaseAnalyticsService.SendEvent("view device tapped");
-            await Shell.Current.GoToAsync($"{nameof(LocationHistoryPage)}?deviceId={device.Id}&deviceName={device.Name}&colour={device.Color}");
+            await Shell.Current.GoToAsync($"{nameof(LocationHistoryPage)}?deviceId={device.Id}&deviceName={device.Name}&colour={device.Color.ToArgb():X8}");
         }
 
         public async Task OpenDirections(DeviceModel device)

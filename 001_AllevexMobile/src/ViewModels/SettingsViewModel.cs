@@ -10,7 +10,6 @@ using Allevex.Mobile.Services.Dialog;
 using Xamarin.Essentials;
 using Allevex.Mobile.i18n;
 using Allevex.Mobile.Services.Photo;
-using Allevex.Mobile.Services.Photo.Models;
 using Allevex.Mobile.Services.Firebase;
 
 namespace Allevex.Mobile.ViewModels

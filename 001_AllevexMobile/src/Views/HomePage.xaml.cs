@@ -10,7 +10,6 @@ using Allevex.Mobile.Services.Permission;
 using Allevex.Mobile.Services.DeviceGroup.Model;
 using Allevex.Mobile.ViewModels;
 using Xamarin.Forms.Xaml;
-using Allevex.Mobile.Services.Authentication;
 using Allevex.Mobile.Helpers;
 
 namespace Allevex.Mobile.Views

@@ -17,6 +17,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Maps.Android;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ExportRenderer(typeof(CustomMap), typeof(CustomMapRenderer))]
 namespace Allevex.Mobile.Droid.Renderers {
     /// <summary>
     /// The renderer also serves as its own info window adapter, filling the default frame with the

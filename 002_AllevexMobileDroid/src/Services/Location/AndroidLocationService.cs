@@ -5,7 +5,7 @@ using Allevex.Mobile.Services.Locations;
 
 namespace Allevex.Mobile.Droid.Services.Location {
     [Service(ForegroundServiceType = Android.Content.PM.ForegroundService.TypeLocation)]
-    public class AndroidLocationService : Service {
+    public class AndroidLocationService : Android.App.Service {
         private static LocationTrackerService _trackingService;
 
         /// <summary>

@@ -3,9 +3,7 @@ using Allevex.Mobile.Config;
 using Allevex.Mobile.Controls;
 using Allevex.Mobile.Helpers;
 using Allevex.Mobile.i18n;
-using Allevex.Mobile.Services.Cdn;
 using Allevex.Mobile.Services.Http;
-using Allevex.Mobile.Services.Storage;
 using Xamarin.Forms;
 using Color = System.Drawing.Color;
 

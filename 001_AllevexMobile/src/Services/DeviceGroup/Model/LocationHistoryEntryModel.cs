@@ -46,5 +46,6 @@ namespace Allevex.Mobile.Services.DeviceGroup.Model
         public int BatteryLevel { get; set; }
         public string Place { get; set; }
         public bool IsLatest { get; set; }
+        public Xamarin.Forms.Color RouteColor { get; set; }
     }
 }

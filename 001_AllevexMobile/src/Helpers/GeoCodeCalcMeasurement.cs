@@ -1,0 +1,8 @@
+namespace Allevex.Mobile.Helpers
+{
+    public enum GeoCodeCalcMeasurement
+    {
+        Miles,
+        Kilometers
+    }
+}

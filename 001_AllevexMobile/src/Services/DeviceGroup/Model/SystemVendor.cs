@@ -1,0 +1,8 @@
+namespace Allevex.Mobile.Services.DeviceGroup.Model
+{
+    public enum SystemVendor
+    {
+        Android,
+        Ios
+    }
+}

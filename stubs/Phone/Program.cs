@@ -1,0 +1,23 @@
+// Stands in for the phone's screen and touches: runs the phone, one command a line from standard input.
+using System;
+
+var data = Environment.GetEnvironmentVariable("ALLEVEX_PHONE_DATA");
+var at = Array.IndexOf(args, "--data");
+if (at >= 0 && at + 1 < args.Length)
+    data = args[at + 1];
+
+var phone = new Allevex.Phone.Phone();
+phone.Start(data);
+string line;
+while ((line = Console.ReadLine()) != null)
+{
+    line = line.Trim();
+    if (line.Length == 0)
+        continue;
+    var output = phone.Run(line);
+    if (output.Length > 0)
+        Console.WriteLine(output);
+    if (line == "quit")
+        break;
+}
+phone.Stop();

@@ -1,0 +1,13 @@
+// Stands in for Xamarin.Essentials Platform (Android): the activity the app runs in.
+using Android.App;
+using Android.OS;
+
+namespace Xamarin.Essentials
+{
+    public static class Platform
+    {
+        public static Activity CurrentActivity { get; private set; }
+
+        public static void Init(Activity activity, Bundle bundle) => CurrentActivity = activity;
+    }
+}
