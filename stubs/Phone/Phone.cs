@@ -11,6 +11,7 @@ using Rg.Plugins.Popup.Services;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Maps;
+using Map = Xamarin.Forms.Maps.Map;
 using Xamarin.Forms.Platform.Android;
 
 namespace Allevex.Phone
@@ -85,7 +86,7 @@ namespace Allevex.Phone
                     var words = rest.Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
                     if (words.Length < 2)
                         return "usage: location LAT LNG [PLACE NAME]";
-                    PhoneState.Fix = new Location(double.Parse(words[0], CultureInfo.InvariantCulture), double.Parse(words[1], CultureInfo.InvariantCulture), DateTimeOffset.Now);
+                    PhoneState.Fix = new Location(double.Parse(words[0], CultureInfo.InvariantCulture), double.Parse(words[1], CultureInfo.InvariantCulture));
                     PhoneState.PlaceName = words.Length > 2 ? words[2] : null;
                     return null;
                 case "permission":
