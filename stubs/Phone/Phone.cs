@@ -147,7 +147,7 @@ namespace Allevex.Phone
             lines.AddRange(intents.Skip(_intentsSeen).Select(i => $"asked: {(i.Action == Intent.ActionView ? "open" : i.Action)} {i.Data}"));
             _intentsSeen = intents.Count;
             lines.Add("notifications: " + PhoneSystem.Notifications.Count);
-            return string.Join("\n", lines);
+            return string.Join("\n", lines.Select(l => l.Replace("\r", "").Replace("\n", " ")));
         }
 
         string Tap(string text)

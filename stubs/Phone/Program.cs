@@ -1,10 +1,9 @@
 // Stands in for the phone's screen and touches: runs the phone, one command a line from standard input.
 using System;
 
-var data = Environment.GetEnvironmentVariable("ALLEVEX_PHONE_DATA");
+// Without --data the phone keeps its data in ALLEVEX_PHONE_DATA, else in a new temp folder (PhoneState).
 var at = Array.IndexOf(args, "--data");
-if (at >= 0 && at + 1 < args.Length)
-    data = args[at + 1];
+var data = at >= 0 && at + 1 < args.Length ? args[at + 1] : null;
 
 var phone = new Allevex.Phone.Phone();
 phone.Start(data);

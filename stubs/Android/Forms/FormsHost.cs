@@ -31,6 +31,8 @@ namespace Xamarin.Forms.Platform.Android
         {
             _thread = new Thread(Loop) { IsBackground = true, Name = "main" };
             _thread.Start();
+            MessagingCenter.Subscribe<Page, AlertArguments>(_alerts, "Xamarin.SendAlert", (page, alert) => Open(new AlertRequest(alert)));
+            MessagingCenter.Subscribe<Page, ActionSheetArguments>(_alerts, "Xamarin.ShowActionSheet", (page, sheet) => Open(new AlertRequest(sheet)));
             DiagnosticListener.AllListeners.Subscribe(new Observer<DiagnosticListener>(listener =>
             {
                 if (listener.Name == "HttpHandlerDiagnosticListener")
@@ -162,8 +164,6 @@ namespace Xamarin.Forms.Platform.Android
         {
             App = application;
             _activity = activity;
-            MessagingCenter.Subscribe<Page, AlertArguments>(application, "Xamarin.SendAlert", (page, alert) => Open(new AlertRequest(alert)));
-            MessagingCenter.Subscribe<Page, ActionSheetArguments>(application, "Xamarin.ShowActionSheet", (page, sheet) => Open(new AlertRequest(sheet)));
             application.PageAppearing += (sender, page) => Shown(page);
             if (application.MainPage is Shell shell)
             {
