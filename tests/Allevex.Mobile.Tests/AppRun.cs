@@ -1,0 +1,135 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net.Sockets;
+using System.Threading;
+using Allevex.Phone;
+using Newtonsoft.Json.Linq;
+using Xamarin.Essentials;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Allevex.Mobile.Tests
+{
+    /// <summary>
+    /// Starts the app as the program does: the server stand-in on 127.0.0.1 and MainActivity on the
+    /// stand-in phone, each run with a new phone data folder and a new server.
+    /// </summary>
+    public sealed class AppRun : IDisposable
+    {
+        public const string FamilyCode = "ABC234";
+        public const string AnnaId = "d0000000-0000-4000-8000-000000000001";
+        public const string FamilyId = "5a1c0b6e-0000-4000-8000-000000000001";
+        public static readonly string Root = FindRoot();
+        public static readonly int Port;
+        public static string Api => $"http://127.0.0.1:{Port}/";
+
+        public readonly Phone.Phone Phone = new Phone.Phone();
+        public readonly string Data = Directory.CreateTempSubdirectory("allevex-phone").FullName;
+        private readonly Process _server;
+
+        static AppRun()
+        {
+            var listener = new TcpListener(System.Net.IPAddress.Loopback, 0);
+            listener.Start();
+            Port = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            var config = File.ReadAllText(Path.Combine(Root, "stubs/AllevexApi/allevex-config.json")).Replace(":5080/", $":{Port}/");
+            var path = Path.Combine(Path.GetTempPath(), $"allevex-config-{Port}.json");
+            File.WriteAllText(path, config);
+            Environment.SetEnvironmentVariable("ALLEVEX_CONFIG", path);
+        }
+
+        /// <param name="seed">Seed the server with the example family, its fixes moved to the last two days.</param>
+        /// <param name="joinedAs">Start as this seeded member, already joined, as a second start would.</param>
+        private AppRun(bool seed, string joinedAs, bool start)
+        {
+            var args = $"{Path.Combine(AppContext.BaseDirectory, "AllevexApi.dll")} --Port {Port} --Logging:LogLevel:Default=Warning";
+            if (seed)
+            {
+                args += $" --Seed {WriteSeed()}";
+            }
+            _server = Process.Start(new ProcessStartInfo("dotnet", args));
+            using var http = new System.Net.Http.HttpClient();
+            for (var i = 0; ; i++)
+            {
+                try { http.GetAsync(Api + "web/terms").Wait(); break; }
+                catch when (i < 100) { Thread.Sleep(100); }
+            }
+            if (joinedAs != null)
+            {
+                PhoneState.DataFolder = Data;
+                VersionTracking.Track();
+                Preferences.Set("JoinedFamily", true);
+                Preferences.Set("DeviceId", joinedAs);
+                Preferences.Set("FamilyId", FamilyId);
+                Preferences.Set("FamilyCode", FamilyCode);
+                Preferences.Set("DeviceName", "Anna");
+            }
+            if (start)
+            {
+                Phone.Start(Data);
+            }
+        }
+
+        public static AppRun Start(bool seed = true, string joinedAs = null, bool start = true) => new AppRun(seed, joinedAs, start);
+
+        /// <summary>Runs the commands in order and returns what the last one printed.</summary>
+        public string Do(params string[] commands)
+        {
+            var output = "";
+            foreach (var command in commands)
+            {
+                output = Phone.Run(command);
+            }
+            return output;
+        }
+
+        public string Screen => Phone.Run("screen");
+
+        /// <summary>The shown screen once it contains the text; fails after ten seconds.</summary>
+        public string WaitFor(string text)
+        {
+            var screen = "";
+            for (var i = 0; i < 50 && !screen.Contains(text); i++)
+            {
+                if (i > 0) Thread.Sleep(200);
+                screen = Screen;
+            }
+            Assert.Contains(text, screen);
+            return screen;
+        }
+
+        public string Get(string path)
+        {
+            using var http = new System.Net.Http.HttpClient();
+            return http.GetStringAsync(Api + path).Result;
+        }
+
+        public void Dispose()
+        {
+            Phone.Stop();
+            _server.Kill();
+            _server.WaitForExit();
+        }
+
+        private static string WriteSeed()
+        {
+            var seed = JObject.Parse(File.ReadAllText(Path.Combine(Root, "stubs/AllevexApi/seed-example.json")));
+            var times = seed["Locations"].Select(l => (DateTime)l["Timestamp"]).ToList();
+            var shift = DateTime.UtcNow.AddMinutes(-10) - times.Max();
+            foreach (var location in seed["Locations"])
+            {
+                location["Timestamp"] = location["ReadTime"] = ((DateTime)location["Timestamp"]).Add(shift);
+            }
+            var path = Path.Combine(Path.GetTempPath(), $"allevex-seed-{Port}.json");
+            File.WriteAllText(path, seed.ToString());
+            return path;
+        }
+
+        private static string FindRoot([System.Runtime.CompilerServices.CallerFilePath] string file = "")
+            => Path.GetFullPath(Path.Combine(Path.GetDirectoryName(file), "..", ".."));
+    }
+}
