@@ -55,7 +55,8 @@ namespace Allevex.Mobile
             Routing.RegisterRoute("PlacesPage", typeof(PlacesPage));
 
             var _allevexSettings = new AllevexSettings();
-            if (_allevexSettings.JoinedFamily)
+            // On the first launch ever, OnStart clears kept preferences, so they do not count.
+            if (_allevexSettings.JoinedFamily && !VersionTracking.IsFirstLaunchEver)
             {
                 // Not awaited, since constructors cannot await. Users outside a family stay on the
                 // first TabBar, LandingPage.

@@ -154,9 +154,17 @@ namespace Allevex.Phone
         {
             if (FormsHost.Alert != null)
                 return "an alert is open: answer it";
+            // "TEXT #N" touches the N-th of several alike, e.g. the details icon of the second row.
+            var skip = 0;
+            var hash = text.LastIndexOf(" #", StringComparison.Ordinal);
+            if (hash > 0 && int.TryParse(text.Substring(hash + 2), out var nth) && nth > 0)
+            {
+                skip = nth - 1;
+                text = text.Substring(0, hash);
+            }
             var taps = Shown().Taps;
-            var tap = taps.FirstOrDefault(t => t.Text == text).Act
-                ?? taps.FirstOrDefault(t => t.Text.Contains(text, StringComparison.OrdinalIgnoreCase)).Act;
+            var tap = taps.Where(t => t.Text == text).Skip(skip).FirstOrDefault().Act
+                ?? taps.Where(t => t.Text.Contains(text, StringComparison.OrdinalIgnoreCase)).Skip(skip).FirstOrDefault().Act;
             if (tap == null)
                 return $"nothing to tap called \"{text}\"";
             tap();

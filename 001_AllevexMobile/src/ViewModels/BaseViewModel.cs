@@ -26,7 +26,8 @@ namespace Allevex.Mobile.ViewModels
         public bool IsLoading
         {
             get => _isLoading;
-            set => SetProperty(ref _isLoading, value);
+            // Set by the view models only: a list's pull (IsRefreshing, two-way) must not set it.
+            protected set => SetProperty(ref _isLoading, value);
         }
 
         protected bool SetProperty<T>(ref T backingStore, T value, [CallerMemberName] string propertyName = "")

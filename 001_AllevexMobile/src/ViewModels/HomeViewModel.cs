@@ -115,8 +115,7 @@ namespace Allevex.Mobile.ViewModels
                         return BuildDeviceAsync(device, index);
                     });
                 var results = await Task.WhenAll(deviceTasks);
-                // Members that failed to build come back as null; ordering reads LastUpdate on
-                // each, so a null entry throws here and leaves IsLoading set.
+                // Members that failed to build come back as the server's model.
                 var resultsOrderded = results
                     .ToList()
                     .OrderByDescending(p => p.LastUpdate);
@@ -212,7 +211,7 @@ namespace Allevex.Mobile.ViewModels
                 deviceModel.CustomPin = new CustomPin
                 {
                     Type = PinType.Place,
-                    Colour = device.Color,
+                    Colour = deviceModel.Color,
                     Label = $"{device.Name ?? i18n.Home.Unknown}",
                     Position = new Position((double)deviceLocation.Lat, (double)deviceLocation.Lng),
                     Address = device.Place,
@@ -224,14 +223,14 @@ namespace Allevex.Mobile.ViewModels
             }
             catch (Exception ex)
             {
-                // Any failure is reported and yields null, so one bad member does not fail the
-                // whole Task.WhenAll.
+                // Any failure is reported and yields the server's model, so one bad member does
+                // not fail the whole Task.WhenAll.
                 Crashes.TrackError(ex, new Dictionary<string, string>
                 {
                     { "Where", "BuildDeviceAsync" },
                     { "DeviceId", device.Id.ToString() }
                 });
-                return null;
+                return device;
             }
         }
 

@@ -1,6 +1,7 @@
 // Stands in for Xamarin.Forms.Platform.Android's Forms.Init, FormsMaps.Init and ExportRendererAttribute (the platform services of a headless phone).
 using System;
 using System.IO;
+using System.IO.IsolatedStorage;
 using System.Net.Http;
 using System.Reflection;
 using System.Security.Cryptography;
@@ -74,7 +75,7 @@ namespace Xamarin.Forms
 
             public Task<Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken) => new HttpClient().GetStreamAsync(uri, cancellationToken);
 
-            public IIsolatedStorageFile GetUserStoreForApplication() => throw new NotSupportedException();
+            public IIsolatedStorageFile GetUserStoreForApplication() => new IsolatedStore(IsolatedStorageFile.GetUserStoreForApplication());
 
             public void OpenUriAction(Uri uri)
             {
@@ -96,6 +97,30 @@ namespace Xamarin.Forms
                         timer.Dispose();
                 }), null, interval, interval);
             }
+        }
+
+        // The app's isolated storage, as the Android platform gives it (UriImageSource keeps its cache there).
+        class IsolatedStore : IIsolatedStorageFile
+        {
+            readonly IsolatedStorageFile _store;
+
+            public IsolatedStore(IsolatedStorageFile store) => _store = store;
+
+            public Task CreateDirectoryAsync(string path)
+            {
+                _store.CreateDirectory(path);
+                return Task.CompletedTask;
+            }
+
+            public Task<bool> GetDirectoryExistsAsync(string path) => Task.FromResult(_store.DirectoryExists(path));
+
+            public Task<bool> GetFileExistsAsync(string path) => Task.FromResult(_store.FileExists(path));
+
+            public Task<DateTimeOffset> GetLastWriteTimeAsync(string path) => Task.FromResult(_store.GetLastWriteTime(path));
+
+            public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access) => Task.FromResult<Stream>(_store.OpenFile(path, mode, access));
+
+            public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access, FileShare share) => Task.FromResult<Stream>(_store.OpenFile(path, mode, access, share));
         }
 
         // Animation frames, about 60 a second, on the main thread.

@@ -164,6 +164,9 @@ namespace Xamarin.Forms.Platform.Android
         {
             App = application;
             _activity = activity;
+            // A new app shows none of the dialogs of one loaded before it.
+            lock (_alerts)
+                _alerts.Clear();
             application.PageAppearing += (sender, page) => Shown(page);
             if (application.MainPage is Shell shell)
             {
