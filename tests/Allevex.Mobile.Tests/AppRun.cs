@@ -28,7 +28,8 @@ namespace Allevex.Mobile.Tests
 
         public readonly Phone.Phone Phone = new Phone.Phone();
         public readonly string Data = Directory.CreateTempSubdirectory("allevex-phone").FullName;
-        private readonly Process _server;
+        private readonly string _serverArgs;
+        private Process _server;
 
         static AppRun()
         {
@@ -46,18 +47,12 @@ namespace Allevex.Mobile.Tests
         /// <param name="joinedAs">Start as this seeded member, already joined, as a second start would.</param>
         private AppRun(bool seed, string joinedAs, bool start)
         {
-            var args = $"{Path.Combine(AppContext.BaseDirectory, "AllevexApi.dll")} --Port {Port} --Logging:LogLevel:Default=Warning";
+            _serverArgs = $"{Path.Combine(AppContext.BaseDirectory, "AllevexApi.dll")} --Port {Port} --Logging:LogLevel:Default=Warning";
             if (seed)
             {
-                args += $" --Seed {WriteSeed()}";
+                _serverArgs += $" --Seed {WriteSeed()}";
             }
-            _server = Process.Start(new ProcessStartInfo("dotnet", args));
-            using var http = new System.Net.Http.HttpClient();
-            for (var i = 0; ; i++)
-            {
-                try { http.GetAsync(Api + "web/terms").Wait(); break; }
-                catch when (i < 100) { Thread.Sleep(100); }
-            }
+            StartServer();
             if (joinedAs != null)
             {
                 PhoneState.DataFolder = Data;
@@ -108,11 +103,33 @@ namespace Allevex.Mobile.Tests
             return http.GetStringAsync(Api + path).Result;
         }
 
+        /// <summary>Starts the server stand-in anew, with the run's seed, and waits until it answers.</summary>
+        public void StartServer()
+        {
+            _server = Process.Start(new ProcessStartInfo("dotnet", _serverArgs));
+            using var http = new System.Net.Http.HttpClient();
+            for (var i = 0; ; i++)
+            {
+                try { http.GetAsync(Api + "web/terms").Wait(); break; }
+                catch when (i < 100) { Thread.Sleep(100); }
+            }
+        }
+
+        public void StopServer()
+        {
+            _server.Kill();
+            _server.WaitForExit();
+        }
+
         public void Dispose()
         {
             Phone.Stop();
-            _server.Kill();
-            _server.WaitForExit();
+            StopServer();
+            // The billing stand-in keeps the phone's purchases for the whole process: later runs start unpaid.
+            var store = Plugin.InAppBilling.CrossInAppBilling.Current;
+            var flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
+            ((System.Collections.IList)store.GetType().GetField("_purchases", flags).GetValue(store)).Clear();
+            ((System.Collections.Generic.HashSet<string>)store.GetType().GetProperty("Paid", flags).GetValue(store)).Clear();
         }
 
         private static string WriteSeed()

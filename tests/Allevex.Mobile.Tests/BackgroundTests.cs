@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Reflection;
 using System.Text.RegularExpressions;
 using System.Threading;
 using Allevex.Mobile.Droid.Services.Location;
@@ -38,11 +36,11 @@ namespace Allevex.Mobile.Tests
                 Assert.Contains("Baker Street", History(app));
 
                 // The server goes down: the next fix is kept and sent once it is back.
-                StopServer(app);
+                app.StopServer();
                 app.Do("location 51.539 -0.1426 Camden Lock");
                 Assert.NotNull(new LocationTrackerService().GetLocationAsync(GeolocationAccuracy.High).Result);
                 new LocationSyncService().SyncLocationsAsync().Wait();
-                StartServer(app);
+                app.StartServer();
                 Assert.DoesNotContain("Camden Lock", History(app));
                 new LocationSyncService().SyncLocationsAsync().Wait();
                 Assert.Contains("Camden Lock", History(app));
@@ -132,20 +130,9 @@ namespace Allevex.Mobile.Tests
 
             app.Do("tap Join now");
             app.WaitFor("(PackagesPage)");
-            var billing = CrossInAppBilling.Current;
             CrossInAppBilling.MarkPaid("allevex_family_monthly");
-            try
-            {
-                app.Do("tap Join now");
-                app.WaitFor("(NameDevicePage)");
-            }
-            finally
-            {
-                // The billing stand-in lives as long as the process: forget the purchase.
-                var flags = BindingFlags.Instance | BindingFlags.NonPublic;
-                ((System.Collections.IList)billing.GetType().GetField("_purchases", flags).GetValue(billing)).Clear();
-                ((HashSet<string>)billing.GetType().GetProperty("Paid", flags).GetValue(billing)).Clear();
-            }
+            app.Do("tap Join now");
+            app.WaitFor("(NameDevicePage)");
             Assert.Contains("in_app_purchase {}", Logged());
         }
 
@@ -153,7 +140,7 @@ namespace Allevex.Mobile.Tests
         public void AppCenterReceivesHttpFailures()
         {
             using var app = AppRun.Start(joinedAs: AppRun.AnnaId, start: false);
-            StopServer(app);
+            app.StopServer();
             var report = CaptureErrors(() => app.Phone.Start(app.Data));
             Assert.Matches(@"\[AppCenter\] error HttpRequestException: .* \{Where=HttpService, Url=" + Regex.Escape(AppRun.Api) + "api/Device", report);
             Assert.Contains("alert: Error", app.Screen);
@@ -252,7 +239,7 @@ namespace Allevex.Mobile.Tests
             var missing = http.GetJson<string>(AppRun.Api + "cdn/profile-pictures/none.png").Result;
             Assert.Equal((HttpStatusCode.NotFound, "Not Found"), (missing.Status, missing.Message));
 
-            StopServer(app);
+            app.StopServer();
             var down = http.GetJson<string>(AppRun.Api + "web/terms").Result;
             Assert.Equal((HttpStatusCode.RequestTimeout, "Something went wrong while contacting the server. Please try again."), (down.Status, down.Message));
         }
@@ -306,24 +293,6 @@ namespace Allevex.Mobile.Tests
             }
             Assert.True(done(value), $"not reached: {value}");
             return value;
-        }
-
-        // The harness's server process: killed to take the server down, replaced by a new one (seeded again).
-        private static readonly FieldInfo ServerField = typeof(AppRun).GetField("_server", BindingFlags.NonPublic | BindingFlags.Instance);
-
-        private static void StopServer(AppRun app)
-        {
-            var server = (Process)ServerField.GetValue(app);
-            server.Kill();
-            server.WaitForExit();
-        }
-
-        private static void StartServer(AppRun app)
-        {
-            var seed = Path.Combine(Path.GetTempPath(), $"allevex-seed-{AppRun.Port}.json");
-            ServerField.SetValue(app, Process.Start(new ProcessStartInfo("dotnet",
-                $"{Path.Combine(AppContext.BaseDirectory, "AllevexApi.dll")} --Port {AppRun.Port} --Logging:LogLevel:Default=Warning --Seed {seed}")));
-            Poll(() => { try { return app.Get("web/terms"); } catch (Exception) { return null; } }, t => t != null);
         }
     }
 }

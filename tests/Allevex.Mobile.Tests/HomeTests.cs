@@ -113,8 +113,8 @@ namespace Allevex.Mobile.Tests
             try
             {
                 app.WaitFor("Cara");
-                var screen = app.Do("tap Panic", "screen");
-                Assert.Contains("alert: Panic sent", screen);
+                app.Do("tap Panic");
+                var screen = app.WaitFor("alert: Panic sent");
                 Assert.Contains("message: Your family has been told where you are.", screen);
                 var sent = ServerShows(app, BenNotifications, "\"Title\":\"Panic!\"");
                 Assert.Contains("Anna needs help! Last seen near Baker Street at ", sent);
@@ -172,9 +172,9 @@ namespace Allevex.Mobile.Tests
                 Assert.Contains("button: Give permission", app.Do("answer OK", "screen"));
 
                 StopLocationService();
-                screen = app.Do("network on", "permission granted", "location 51.53 -0.12 Kings Cross", "tap Give permission", "screen");
+                app.Do("network on", "permission granted", "location 51.53 -0.12 Kings Cross", "tap Give permission");
+                screen = app.WaitFor("Anna | image: android24 | Near Kings Cross");
                 Assert.DoesNotContain("Location permission needed", screen);
-                Assert.Contains("Anna | image: android24 | Near Kings Cross", screen);
                 Assert.Contains(PhoneSystem.Services, s => s.GetType().Name == "AndroidLocationService" && s.ForegroundNotification != null);
 
                 // Back in the app after the permission was taken away: the banner returns.

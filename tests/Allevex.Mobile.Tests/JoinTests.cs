@@ -168,15 +168,8 @@ namespace Allevex.Mobile.Tests
             using var app = AppRun.Start();
             ToPackages(app);
             CrossInAppBilling.MarkPaid(Product);
-            try
-            {
-                app.Do("tap Join now");
-                app.WaitFor("(NameDevicePage)");
-            }
-            finally
-            {
-                ForgetPurchases();
-            }
+            app.Do("tap Join now");
+            app.WaitFor("(NameDevicePage)");
 
             var group = app.Get("api/DeviceGroup?referenceId=" + Preferences.Get("ReferenceId", ""));
             var code = Newtonsoft.Json.Linq.JObject.Parse(group)["Code"].ToString();
@@ -251,15 +244,6 @@ namespace Allevex.Mobile.Tests
         {
             using var http = new HttpClient();
             return http.GetAsync(AppRun.Api + path).Result.StatusCode;
-        }
-
-        // The store keeps purchases for the whole process (the phone's account); later tests start unpaid.
-        private static void ForgetPurchases()
-        {
-            var store = CrossInAppBilling.Current;
-            var flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
-            ((System.Collections.IList)store.GetType().GetField("_purchases", flags).GetValue(store)).Clear();
-            ((System.Collections.Generic.HashSet<string>)store.GetType().GetProperty("Paid", flags).GetValue(store)).Remove(Product);
         }
     }
 }
