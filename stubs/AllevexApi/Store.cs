@@ -142,7 +142,7 @@ namespace AllevexApi
         /// </summary>
         public byte[] Picture(Guid deviceId)
         {
-            lock (_lock) return _families.SelectMany(f => f.Devices).FirstOrDefault(d => d.Id == deviceId)?.Picture;
+            lock (_lock) return AnyDevice(deviceId)?.Picture;
         }
 
         // Locations
@@ -154,7 +154,7 @@ namespace AllevexApi
         {
             lock (_lock)
             {
-                var devices = fixes.Select(f => (Fix: f, Device: _families.SelectMany(x => x.Devices).FirstOrDefault(d => d.Id == f.DeviceId))).ToList();
+                var devices = fixes.Select(f => (Fix: f, Device: AnyDevice(f.DeviceId))).ToList();
                 var unknown = devices.FirstOrDefault(x => x.Device == null);
                 if (unknown.Fix != null) throw new ApiError(404, $"Device {unknown.Fix.DeviceId} not found");
                 foreach (var (fix, device) in devices)
@@ -322,6 +322,9 @@ namespace AllevexApi
 
         private Family FamilyByCode(string code) =>
             _families.FirstOrDefault(f => string.Equals(f.Code, code, StringComparison.OrdinalIgnoreCase));
+
+        private Device AnyDevice(Guid id) =>
+            _families.SelectMany(f => f.Devices).FirstOrDefault(d => d.Id == id);
 
         private static Device FindDevice(Family family, Guid id) =>
             family.Devices.FirstOrDefault(d => d.Id == id) ?? throw new ApiError(404, "Device not found");

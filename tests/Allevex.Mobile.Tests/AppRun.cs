@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Net.Http;
 using System.Net.Sockets;
 using System.Threading;
 using Allevex.Phone;
@@ -21,6 +22,8 @@ namespace Allevex.Mobile.Tests
     {
         public const string FamilyCode = "ABC234";
         public const string AnnaId = "d0000000-0000-4000-8000-000000000001";
+        public const string BenId = "d0000000-0000-4000-8000-000000000002";
+        public const string CaraId = "d0000000-0000-4000-8000-000000000003";
         public const string FamilyId = "5a1c0b6e-0000-4000-8000-000000000001";
         public static readonly string Root = FindRoot();
         public static readonly int Port;
@@ -71,6 +74,20 @@ namespace Allevex.Mobile.Tests
 
         public static AppRun Start(bool seed = true, string joinedAs = null, bool start = true) => new AppRun(seed, joinedAs, start);
 
+        /// <summary>Starts as Anna, joined, on a phone that may use its location and has a fix at the place.</summary>
+        public static AppRun StartWithFix(double lat, double lng, string place, bool start = true)
+        {
+            var app = Start(joinedAs: AnnaId, start: false);
+            PhoneState.LocationPermission = PermissionStatus.Granted;
+            PhoneState.Fix = new Location(lat, lng);
+            PhoneState.PlaceName = place;
+            if (start)
+            {
+                app.Phone.Start(app.Data);
+            }
+            return app;
+        }
+
         /// <summary>Runs the commands in order and returns what the last one printed.</summary>
         public string Do(params string[] commands)
         {
@@ -87,27 +104,42 @@ namespace Allevex.Mobile.Tests
         /// <summary>The shown screen once it contains the text; fails after ten seconds.</summary>
         public string WaitFor(string text)
         {
-            var screen = "";
-            for (var i = 0; i < 50 && !screen.Contains(text); i++)
-            {
-                if (i > 0) Thread.Sleep(200);
-                screen = Screen;
-            }
+            var screen = Poll(() => Screen, s => s.Contains(text));
             Assert.Contains(text, screen);
             return screen;
         }
 
-        public string Get(string path)
+        /// <summary>What read gives once it is done, or the last it gave after ten seconds.</summary>
+        public static T Poll<T>(Func<T> read, Func<T, bool> done)
         {
-            using var http = new System.Net.Http.HttpClient();
-            return http.GetStringAsync(Api + path).Result;
+            var value = read();
+            for (var i = 0; i < 50 && !done(value); i++)
+            {
+                Thread.Sleep(200);
+                value = read();
+            }
+            return value;
+        }
+
+        public string Get(string path) => Send(HttpMethod.Get, path);
+
+        /// <summary>The body of the server's answer to the request, which must succeed.</summary>
+        public static string Send(HttpMethod method, string path, string json = null)
+        {
+            using var http = new HttpClient();
+            var request = new HttpRequestMessage(method, Api + path);
+            if (json != null)
+            {
+                request.Content = new StringContent(json, System.Text.Encoding.UTF8, "application/json");
+            }
+            return http.Send(request).EnsureSuccessStatusCode().Content.ReadAsStringAsync().Result;
         }
 
         /// <summary>Starts the server stand-in anew, with the run's seed, and waits until it answers.</summary>
         public void StartServer()
         {
             _server = Process.Start(new ProcessStartInfo("dotnet", _serverArgs));
-            using var http = new System.Net.Http.HttpClient();
+            using var http = new HttpClient();
             for (var i = 0; ; i++)
             {
                 try { http.GetAsync(Api + "web/terms").Wait(); break; }

@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Text.RegularExpressions;
-using System.Threading;
 using Allevex.Mobile.Droid.Services.Location;
 using Allevex.Mobile.Droid.Services.PushNotification;
 using Allevex.Mobile.Services.Firebase;
@@ -149,12 +148,12 @@ namespace Allevex.Mobile.Tests
         [Fact]
         public void AFailedMemberBuildIsReportedAndTheMemberStillListed()
         {
-            using var app = AppRun.Start(joinedAs: AppRun.AnnaId, start: false);
+            using var app = StartAnna("Baker Street", start: false);
             // The phone cannot open the app's database, so this device's own fix fails.
             Directory.CreateDirectory(Path.Combine(app.Data, "appdata", "allevex.db3"));
             try
             {
-                var report = CaptureErrors(() => StartAnna(app, "Baker Street"));
+                var report = CaptureErrors(() => app.Phone.Start(app.Data));
                 Assert.Contains($"[AppCenter] error SQLiteException: Could not open database file: {app.Data}/appdata/allevex.db3 (CannotOpen) {{Where=BuildDeviceAsync, DeviceId={AppRun.AnnaId}}}", report);
                 Assert.Contains("| Anna |", app.WaitFor("| Cara |"));
             }
@@ -245,15 +244,14 @@ namespace Allevex.Mobile.Tests
         }
 
         // Anna, joined, with location permission and a fix at the place; 42% battery.
-        private static AppRun StartAnna(string place) => StartAnna(AppRun.Start(joinedAs: AppRun.AnnaId, start: false), place);
-
-        private static AppRun StartAnna(AppRun app, string place)
+        private static AppRun StartAnna(string place, bool start = true)
         {
-            PhoneState.LocationPermission = PermissionStatus.Granted;
-            PhoneState.Fix = new Location(51.5226, -0.1571);
-            PhoneState.PlaceName = place;
+            var app = AppRun.StartWithFix(51.5226, -0.1571, place, start: false);
             PhoneState.BatteryLevel = 0.42;
-            app.Phone.Start(app.Data);
+            if (start)
+            {
+                app.Phone.Start(app.Data);
+            }
             return app;
         }
 
@@ -285,12 +283,7 @@ namespace Allevex.Mobile.Tests
 
         private static T Poll<T>(Func<T> read, Func<T, bool> done)
         {
-            var value = read();
-            for (var i = 0; i < 50 && !done(value); i++)
-            {
-                Thread.Sleep(200);
-                value = read();
-            }
+            var value = AppRun.Poll(read, done);
             Assert.True(done(value), $"not reached: {value}");
             return value;
         }

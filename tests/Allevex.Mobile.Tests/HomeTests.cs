@@ -1,8 +1,6 @@
 using System;
 using System.Linq;
 using System.Net.Http;
-using System.Text;
-using System.Threading;
 using Allevex.Mobile.Helpers;
 using Allevex.Mobile.Services.DeviceGroup.Model;
 using Allevex.Mobile.Services.Locations;
@@ -16,46 +14,18 @@ namespace Allevex.Mobile.Tests
 {
     public class HomeTests
     {
-        private const string BenId = "d0000000-0000-4000-8000-000000000002";
-        private const string CaraId = "d0000000-0000-4000-8000-000000000003";
         private static readonly string Family = $"api/Device?fId={AppRun.FamilyId}";
-        private static readonly string BenNotifications = $"api/DeviceNotification/notifications?fId={AppRun.FamilyId}&dId={BenId}";
+        private static readonly string BenNotifications = $"api/DeviceNotification/notifications?fId={AppRun.FamilyId}&dId={AppRun.BenId}";
 
         // Anna on a phone that may use its location, at Baker Street.
-        private static AppRun StartAnnaWithFix(bool start = true)
-        {
-            var app = AppRun.Start(joinedAs: AppRun.AnnaId, start: false);
-            PhoneState.LocationPermission = PermissionStatus.Granted;
-            PhoneState.Fix = new Location(51.52, -0.10);
-            PhoneState.PlaceName = "Baker Street";
-            if (start)
-            {
-                app.Phone.Start(app.Data);
-            }
-            return app;
-        }
+        private static AppRun StartAnnaWithFix(bool start = true) => AppRun.StartWithFix(51.52, -0.10, "Baker Street", start);
 
-        private static void Send(HttpMethod method, string path, string json = null)
-        {
-            using var http = new HttpClient();
-            var request = new HttpRequestMessage(method, AppRun.Api + path);
-            if (json != null)
-            {
-                request.Content = new StringContent(json, Encoding.UTF8, "application/json");
-            }
-            http.Send(request).EnsureSuccessStatusCode();
-        }
-
-        private static void RemoveFromServer(string deviceId) => Send(HttpMethod.Delete, $"api/Device?fId={AppRun.FamilyId}&dId={deviceId}");
+        private static void RemoveFromServer(string deviceId) => AppRun.Send(HttpMethod.Delete, $"api/Device?fId={AppRun.FamilyId}&dId={deviceId}");
 
         // The server's answer once it contains the text (ten seconds).
         private static string ServerShows(AppRun app, string path, string text)
         {
-            var body = "";
-            for (var i = 0; i < 50 && !body.Contains(text); i++, Thread.Sleep(200))
-            {
-                body = app.Get(path);
-            }
+            var body = AppRun.Poll(() => app.Get(path), b => b.Contains(text));
             Assert.Contains(text, body);
             return body;
         }
@@ -76,7 +46,7 @@ namespace Allevex.Mobile.Tests
         {
             using var app = StartAnnaWithFix(start: false);
             const string picture = "iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAIAAACQd1PeAAAADElEQVR4nGP4z8AAAAMBAQDJ/pLvAAAAAElFTkSuQmCC";
-            Send(HttpMethod.Post, "api/Device/picture", $"{{\"FamilyId\":\"{AppRun.FamilyId}\",\"DeviceId\":\"{BenId}\",\"Picture\":\"{picture}\"}}");
+            AppRun.Send(HttpMethod.Post, "api/Device/picture", $"{{\"FamilyId\":\"{AppRun.FamilyId}\",\"DeviceId\":\"{AppRun.BenId}\",\"Picture\":\"{picture}\"}}");
             app.Phone.Start(app.Data);
             try
             {
@@ -95,8 +65,8 @@ namespace Allevex.Mobile.Tests
                 ServerShows(app, BenNotifications, "\"Action\":\"GetLocations\"");
 
                 var now = DateTime.UtcNow.ToString("o");
-                Send(HttpMethod.Post, "api/Device/location",
-                    $"[{{\"DeviceId\":\"{BenId}\",\"Lat\":51.51,\"Lng\":-0.16,\"Timestamp\":\"{now}\",\"ReadTime\":\"{now}\",\"BatteryLevel\":30,\"Place\":\"Park Lane\"}}]");
+                AppRun.Send(HttpMethod.Post, "api/Device/location",
+                    $"[{{\"DeviceId\":\"{AppRun.BenId}\",\"Lat\":51.51,\"Lng\":-0.16,\"Timestamp\":\"{now}\",\"ReadTime\":\"{now}\",\"BatteryLevel\":30,\"Place\":\"Park Lane\"}}]");
                 app.Do("pull");
                 app.WaitFor("| 30% | Ben | image: apple24 | Near Park Lane");
             }
@@ -118,7 +88,7 @@ namespace Allevex.Mobile.Tests
                 Assert.Contains("message: Your family has been told where you are.", screen);
                 var sent = ServerShows(app, BenNotifications, "\"Title\":\"Panic!\"");
                 Assert.Contains("Anna needs help! Last seen near Baker Street at ", sent);
-                ServerShows(app, $"api/DeviceNotification/notifications?fId={AppRun.FamilyId}&dId={CaraId}", "\"Title\":\"Panic!\"");
+                ServerShows(app, $"api/DeviceNotification/notifications?fId={AppRun.FamilyId}&dId={AppRun.CaraId}", "\"Title\":\"Panic!\"");
             }
             finally
             {
@@ -190,8 +160,8 @@ namespace Allevex.Mobile.Tests
         public void AloneInTheFamilyOnePinAndNoPanic()
         {
             using var app = AppRun.Start(joinedAs: AppRun.AnnaId, start: false);
-            RemoveFromServer(BenId);
-            RemoveFromServer(CaraId);
+            RemoveFromServer(AppRun.BenId);
+            RemoveFromServer(AppRun.CaraId);
             app.Phone.Start(app.Data);
             app.WaitFor("Anna");
             var (map, _) = FormsHost.Maps.Single();

@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Net;
 using System.Net.Http;
-using System.Text;
 using System.Threading.Tasks;
 using Allevex.Mobile.Styles;
 using Allevex.Mobile.ViewModels;
@@ -204,16 +203,12 @@ namespace Allevex.Mobile.Tests
         }
 
         [Fact]
-        public async Task RefusedDeviceShowsTheServerMessageAndStays()
+        public void RefusedDeviceShowsTheServerMessageAndStays()
         {
             using var app = AppRun.Start();
-            using (var http = new HttpClient())
+            for (var i = 0; i < 3; i++)
             {
-                for (var i = 0; i < 3; i++)
-                {
-                    var body = new StringContent("{\"FamilyCode\":\"ABC234\",\"Name\":\"Extra\"}", Encoding.UTF8, "application/json");
-                    (await http.PostAsync(AppRun.Api + "api/Device", body)).EnsureSuccessStatusCode();
-                }
+                AppRun.Send(HttpMethod.Post, "api/Device", "{\"FamilyCode\":\"ABC234\",\"Name\":\"Extra\"}");
             }
             app.Do("tap Join your family", "type Enter your group code = " + AppRun.FamilyCode, Confirm);
             app.WaitFor("(NameDevicePage)");

@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
-using System.Text;
 using System.Threading.Tasks;
 using Allevex.Mobile.Services.DeviceGroup.Model;
 using Allevex.Mobile.ViewModels;
@@ -18,25 +17,12 @@ namespace Allevex.Mobile.Tests
     // The pages reached from Home: location history, share code, settings, notifications, places, permission.
     public class PagesTests
     {
-        private const string BenId = "d0000000-0000-4000-8000-000000000002";
         private static readonly string Family = $"api/Device?fId={AppRun.FamilyId}";
         private static readonly string Places = $"api/Place?fId={AppRun.FamilyId}";
 
-        private static string Send(HttpMethod method, string path, string json = null)
-        {
-            using var http = new HttpClient();
-            var request = new HttpRequestMessage(method, AppRun.Api + path);
-            if (json != null)
-            {
-                request.Content = new StringContent(json, Encoding.UTF8, "application/json");
-            }
-            var response = http.Send(request).EnsureSuccessStatusCode();
-            return response.Content.ReadAsStringAsync().Result;
-        }
-
         // A new member of the family, with no fixes yet.
         private static string AddMember(string name) =>
-            (string)JObject.Parse(Send(HttpMethod.Post, "api/Device", $"{{\"FamilyCode\":\"{AppRun.FamilyCode}\",\"Name\":\"{name}\"}}"))["DeviceId"];
+            (string)JObject.Parse(AppRun.Send(HttpMethod.Post, "api/Device", $"{{\"FamilyCode\":\"{AppRun.FamilyCode}\",\"Name\":\"{name}\"}}"))["DeviceId"];
 
         private static Map ShownMap() => FormsHost.Maps.Single().Map;
 
@@ -44,7 +30,7 @@ namespace Allevex.Mobile.Tests
         public void LocationHistoryShowsDaysStaysAndMap()
         {
             using var app = AppRun.Start(joinedAs: AppRun.AnnaId);
-            var stays = JArray.Parse(app.Get($"api/Device/location/grouped?fId={AppRun.FamilyId}&dId={BenId}"));
+            var stays = JArray.Parse(app.Get($"api/Device/location/grouped?fId={AppRun.FamilyId}&dId={AppRun.BenId}"));
             var days = stays.Select(s => ((DateTime)s["FromTime"]).ToLocalTime().ToString("ddd d MMM")).ToList();
 
             app.Do("tap detailsicon");
@@ -157,7 +143,7 @@ namespace Allevex.Mobile.Tests
         {
             using var app = AppRun.Start(joinedAs: AppRun.AnnaId);
             app.Do("tap Settings", "type Your name = Annie");
-            Send(HttpMethod.Delete, $"api/Device?fId={AppRun.FamilyId}&dId={AppRun.AnnaId}");
+            AppRun.Send(HttpMethod.Delete, $"api/Device?fId={AppRun.FamilyId}&dId={AppRun.AnnaId}");
 
             app.Do("tap Save");
             var screen = app.Screen;
@@ -175,8 +161,8 @@ namespace Allevex.Mobile.Tests
 
             foreach (var (title, body) in new[] { ("Panic", "Ben needs help"), ("Hello", "Cara says hi") })
             {
-                Send(HttpMethod.Post, "api/DeviceNotification/notify",
-                    $"{{\"SourceDeviceId\":\"{BenId}\",\"TargetFamilyId\":\"{AppRun.FamilyId}\",\"Title\":\"{title}\",\"Body\":\"{body}\"}}");
+                AppRun.Send(HttpMethod.Post, "api/DeviceNotification/notify",
+                    $"{{\"SourceDeviceId\":\"{AppRun.BenId}\",\"TargetFamilyId\":\"{AppRun.FamilyId}\",\"Title\":\"{title}\",\"Body\":\"{body}\"}}");
                 Task.Delay(20).Wait();
             }
             var times = JArray.Parse(app.Get($"api/DeviceNotification/notifications?fId={AppRun.FamilyId}&dId={AppRun.AnnaId}"))
@@ -188,15 +174,8 @@ namespace Allevex.Mobile.Tests
             Assert.DoesNotContain("No notifications yet", app.Screen);
         }
 
-        // Anna at Baker Street, on a phone that may use its location.
-        private static AppRun StartAnnaWithFix()
-        {
-            var app = AppRun.Start(joinedAs: AppRun.AnnaId, start: false);
-            PhoneState.LocationPermission = PermissionStatus.Granted;
-            PhoneState.Fix = new Xamarin.Essentials.Location(51.52, -0.1);
-            app.Phone.Start(app.Data);
-            return app;
-        }
+        // Anna on a phone that may use its location, with a fix.
+        private static AppRun StartAnnaWithFix() => AppRun.StartWithFix(51.52, -0.1, null);
 
         [Fact]
         public void PlacesAddEditAndDelete()
@@ -289,7 +268,7 @@ namespace Allevex.Mobile.Tests
                 var time = day.AddHours(f.Item1).ToUniversalTime().ToString("o");
                 return $"{{\"DeviceId\":\"{dan}\",\"Lat\":51.5,\"Lng\":-0.1,\"Timestamp\":\"{time}\",\"ReadTime\":\"{time}\",\"BatteryLevel\":50,\"Place\":\"{f.Item2}\"}}";
             });
-            Send(HttpMethod.Post, "api/Device/location", $"[{string.Join(",", fixes)}]");
+            AppRun.Send(HttpMethod.Post, "api/Device/location", $"[{string.Join(",", fixes)}]");
 
             LocationHistoryViewModel history = null;
             Task load = null;
