@@ -103,13 +103,16 @@ namespace Allevex.Mobile.Tests
             {
                 app.Do("tap Panic", "answer OK", "tap Invite family", "tap Share", "back", "tap detailsicon");
                 app.WaitFor("LocationHistoryPage");
+                app.Do("back", "tap Places", "tap Add");
+                app.WaitFor("PlaceEditPage");
                 var logged = Logged();
                 Assert.Contains("screen_view {screen_name=home, screen_class=HomeViewModel}", logged);
-                Assert.Contains("panic tapped {}", logged);
+                Assert.Contains("panic_tapped {}", logged);
                 Assert.Contains("screen_view {screen_name=share_family_code, screen_class=ShareFamilyCodeViewModel}", logged);
                 Assert.Contains("shared_code {code=ABC234}", logged);
-                Assert.Contains("view device tapped {}", logged);
+                Assert.Contains("view_device_tapped {}", logged);
                 Assert.Contains("screen_view {screen_name=location_history, screen_class=LocationHistoryViewModel}", logged);
+                Assert.Contains("screen_view {screen_name=place_edit, screen_class=PlaceEditViewModel}", logged);
             }
             finally
             {

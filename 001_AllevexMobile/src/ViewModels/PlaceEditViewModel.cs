@@ -73,7 +73,7 @@ namespace Allevex.Mobile.ViewModels
         /// </summary>
         public async void OnAppearing(Action onAfterLocation)
         {
-            _firebaseAnalyticsService.SetCurrentScreen("location_history", nameof(LocationHistoryViewModel));
+            _firebaseAnalyticsService.SetCurrentScreen("place_edit", nameof(PlaceEditViewModel));
 
             // A new place starts at the device's current location with a zoom of 100.
             if (PlaceId == Guid.Empty)

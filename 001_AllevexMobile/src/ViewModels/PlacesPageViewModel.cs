@@ -43,7 +43,7 @@ namespace Allevex.Mobile.ViewModels
 
         public async void OnAppearing()
         {
-            _firebaseAnalyticsService.SetCurrentScreen("Places", nameof(NotificationsPageViewModel));
+            _firebaseAnalyticsService.SetCurrentScreen("Places", nameof(PlacesPageViewModel));
             await Refresh();
         }
 

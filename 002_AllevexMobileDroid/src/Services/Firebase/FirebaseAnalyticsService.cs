@@ -19,6 +19,7 @@ namespace Allevex.Mobile.Droid.Services.Firebase {
         public void SendEvent(string eventId, IDictionary<string, string> parameters)
         {
             var firebaseAnalytics = global::Firebase.Analytics.FirebaseAnalytics.GetInstance(Platform.CurrentActivity);
+            eventId = FirebaseHelper.FormatEventId(eventId);
 
             // With null parameters the event is logged without a bundle.
             if (parameters == null) {
