@@ -1,11 +1,14 @@
 // Stands in for the phone: launches the app's main activity, shows its screens as text and takes touches and phone events.
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using Android.App;
 using Android.Content;
+using Android.Gms.Maps;
+using Android.Gms.Maps.Model;
 using Plugin.Media;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Essentials;
@@ -19,7 +22,11 @@ namespace Allevex.Phone
     public class Phone
     {
         static readonly TimeSpan IdleTimeout = TimeSpan.FromSeconds(20);
+        // Commands that touch the screen; each closes the open info window.
+        static readonly string[] Touches = { "tap", "type", "answer", "back", "pull", "move", "marker" };
         int _intentsSeen;
+        // The info window of the touched marker, shown until the next touch.
+        (GoogleMap Map, Marker Marker, string[] Texts) _window;
 
         public void Start(string dataFolder)
         {
@@ -49,6 +56,13 @@ namespace Allevex.Phone
                 if (verb == "screen")
                     FormsHost.WaitIdle(IdleTimeout);
                 FormsHost.Invoke(() => result = Execute(verb, rest));
+                // A touch whose target is not shown yet ("no ...", "nothing ...") waits for it, up to the idle timeout.
+                var clock = Stopwatch.StartNew();
+                while (Touches.Contains(verb) && result != null && result.StartsWith("no") && clock.Elapsed < IdleTimeout)
+                {
+                    FormsHost.WaitIdle(IdleTimeout - clock.Elapsed);
+                    FormsHost.Invoke(() => result = Execute(verb, rest));
+                }
             }
             catch (Exception e)
             {
@@ -60,16 +74,30 @@ namespace Allevex.Phone
 
         string Execute(string verb, string rest)
         {
+            var shown = Shown();
+            if (Touches.Contains(verb))
+                _window = default;
             switch (verb)
             {
                 case "screen":
-                    return Screen();
+                    return Screen(shown);
                 case "tap":
-                    return Tap(rest);
+                    return Tap(shown, rest);
                 case "type":
-                    return Type(rest);
+                    return Type(shown, rest);
                 case "answer":
                     return Answer(rest);
+                case "marker":
+                    return TouchMarker(shown, rest);
+                case "move":
+                    var region = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries).Select(w => double.Parse(w, CultureInfo.InvariantCulture)).ToArray();
+                    if (region.Length != 3)
+                        return "usage: move LAT LNG METRES";
+                    if (shown.Maps.Count == 0)
+                        return "no map";
+                    // What the map renderer does when the user's pan and pinch have moved the camera.
+                    shown.Maps[0].Map.SetVisibleRegion(MapSpan.FromCenterAndRadius(new Position(region[0], region[1]), Distance.FromMeters(region[2])));
+                    return null;
                 case "back":
                     if (PopupNavigation.Instance.PopupStack.Count > 0)
                         Watch(PopupNavigation.Instance.PopAsync());
@@ -77,7 +105,7 @@ namespace Allevex.Phone
                         Watch(Shell.Current.GoToAsync(".."));
                     return null;
                 case "pull":
-                    var list = Shown().Lists.FirstOrDefault(l => l.IsPullToRefreshEnabled);
+                    var list = shown.Lists.FirstOrDefault(l => l.IsPullToRefreshEnabled);
                     if (list == null)
                         return "no list to pull";
                     list.BeginRefresh();
@@ -129,9 +157,8 @@ namespace Allevex.Phone
             }
         }
 
-        string Screen()
+        string Screen(Display shown)
         {
-            var shown = Shown();
             var lines = shown.Lines;
             var alert = FormsHost.Alert;
             if (alert != null)
@@ -150,11 +177,40 @@ namespace Allevex.Phone
             return string.Join("\n", lines.Select(l => l.Replace("\r", "").Replace("\n", " ")));
         }
 
-        string Tap(string text)
+        string Tap(Display shown, string text)
         {
             if (FormsHost.Alert != null)
                 return "an alert is open: answer it";
-            // "TEXT #N" touches the N-th of several alike, e.g. the details icon of the second row.
+            var tap = Pick(shown.Taps, text);
+            if (tap == null)
+                return $"nothing to tap called \"{text}\"";
+            tap();
+            return null;
+        }
+
+        // The phone asks the map's info window adapter for the marker's window, as Android does; without one it shows title and snippet.
+        string TouchMarker(Display shown, string title)
+        {
+            if (FormsHost.Alert != null)
+                return "an alert is open: answer it";
+            var markers = shown.Maps.Where(m => m.Native != null)
+                .SelectMany(m => m.Native.Markers.Select(marker => (marker.Title ?? "", (m.Native, marker)))).ToList();
+            var (map, marker) = Pick(markers, title);
+            if (marker == null)
+                return $"no marker \"{title}\"";
+            var adapter = map.InfoWindowAdapter;
+            var view = adapter?.GetInfoWindow(marker) ?? adapter?.GetInfoContents(marker);
+            var texts = view == null ? new[] { marker.Title, marker.Snippet } : Texts(view);
+            _window = (map, marker, texts.Where(t => !string.IsNullOrEmpty(t)).ToArray());
+            return null;
+        }
+
+        static IEnumerable<string> Texts(Android.Views.View view) => view is Android.Widget.TextView text ? new[] { text.Text }
+            : (view as Android.Views.ViewGroup)?.Children.SelectMany(Texts) ?? Enumerable.Empty<string>();
+
+        // The item called text, else the first whose name contains it; "TEXT #N" picks the N-th of several alike, e.g. the details icon of the second row.
+        static T Pick<T>(List<(string Text, T Item)> items, string text)
+        {
             var skip = 0;
             var hash = text.LastIndexOf(" #", StringComparison.Ordinal);
             if (hash > 0 && int.TryParse(text.Substring(hash + 2), out var nth) && nth > 0)
@@ -162,22 +218,17 @@ namespace Allevex.Phone
                 skip = nth - 1;
                 text = text.Substring(0, hash);
             }
-            var taps = Shown().Taps;
-            var tap = taps.Where(t => t.Text == text).Skip(skip).FirstOrDefault().Act
-                ?? taps.Where(t => t.Text.Contains(text, StringComparison.OrdinalIgnoreCase)).Skip(skip).FirstOrDefault().Act;
-            if (tap == null)
-                return $"nothing to tap called \"{text}\"";
-            tap();
-            return null;
+            var exact = items.Where(t => t.Text == text).Skip(skip).ToList();
+            return (exact.Count > 0 ? exact : items.Where(t => t.Text.Contains(text, StringComparison.OrdinalIgnoreCase)).Skip(skip)).FirstOrDefault().Item;
         }
 
-        string Type(string rest)
+        string Type(Display shown, string rest)
         {
             var parts = rest.Split('=', 2);
             if (parts.Length < 2)
                 return "usage: type FIELD = TEXT";
             var name = parts[0].Trim();
-            var fields = Shown().Fields;
+            var fields = shown.Fields;
             var entry = fields.FirstOrDefault(f => f.Names.Contains(name)).Entry
                 ?? fields.FirstOrDefault(f => f.Names.Any(n => n.Contains(name, StringComparison.OrdinalIgnoreCase))).Entry;
             if (entry == null)
@@ -227,9 +278,9 @@ namespace Allevex.Phone
         }
 
         // The shown page, and over it the open popup, which then takes the touches.
-        static Display Shown()
+        Display Shown()
         {
-            var view = new Display();
+            var view = new Display { Window = _window };
             var page = FormsHost.CurrentPage;
             if (page == null)
             {
@@ -251,6 +302,7 @@ namespace Allevex.Phone
                 view.Taps.Clear();
                 view.Fields.Clear();
                 view.Lists.Clear();
+                view.Maps.Clear();
                 view.Walk(popup, null);
             }
             return view;
@@ -263,6 +315,8 @@ namespace Allevex.Phone
             public List<(string Text, Action Act)> Taps = new List<(string, Action)>();
             public List<(string[] Names, InputView Entry)> Fields = new List<(string[], InputView)>();
             public List<ListView> Lists = new List<ListView>();
+            public List<(Map Map, GoogleMap Native)> Maps = new List<(Map, GoogleMap)>();
+            public (GoogleMap Map, Marker Marker, string[] Texts) Window;
             string _lastLabel = "";
 
             // tap: what touching this element does (a gesture of it or an ancestor, or its list row).
@@ -306,8 +360,18 @@ namespace Allevex.Phone
                         var native = FormsHost.Maps.FirstOrDefault(m => m.Map == map).Native;
                         var centre = map.VisibleRegion == null ? "" : FormattableString.Invariant($", centre {map.VisibleRegion.Center.Latitude},{map.VisibleRegion.Center.Longitude}");
                         Lines.Add($"map: {map.MapType}{centre}");
-                        foreach (var marker in native?.Markers ?? new List<Android.Gms.Maps.Model.Marker>())
+                        Maps.Add((map, native));
+                        foreach (var marker in native?.Markers ?? new List<Marker>())
                             Lines.Add($"marker: {marker.Title} | {marker.Snippet} | {marker.Icon?.Description ?? "default"}");
+                        foreach (var line in map.MapElements.OfType<Polyline>())
+                            Lines.Add($"line: {line.StrokeColor.ToHex()} | " + string.Join(" ", line.Geopath.Select(p => FormattableString.Invariant($"{p.Latitude},{p.Longitude}"))));
+                        // A marker's window closes with its marker (pins are redrawn, or the page left).
+                        if (native != null && Window.Map == native && native.Markers.Contains(Window.Marker))
+                        {
+                            Lines.Add("info window: " + string.Join(" | ", Window.Texts));
+                            foreach (var windowText in Window.Texts)
+                                Taps.Add((windowText, () => Window.Map.ClickInfoWindow(Window.Marker)));
+                        }
                         return;
                     case ListView list:
                         Lists.Add(list);

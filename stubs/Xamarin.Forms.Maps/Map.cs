@@ -57,5 +57,11 @@ namespace Xamarin.Forms.Maps
         {
             VisibleRegion = mapSpan;
         }
+
+        // What the platform renderer calls once the user has moved the map.
+        public void SetVisibleRegion(MapSpan value)
+        {
+            VisibleRegion = value;
+        }
     }
 }

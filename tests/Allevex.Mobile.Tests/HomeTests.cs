@@ -97,6 +97,14 @@ namespace Allevex.Mobile.Tests
         }
 
         [Fact]
+        public void TouchedMarkerShowsTheMembersName()
+        {
+            using var app = AppRun.Start(joinedAs: AppRun.AnnaId);
+            app.WaitFor("marker: Cara");
+            Assert.Contains("info window: Cara", app.Do("marker Cara", "screen"));
+        }
+
+        [Fact]
         public void MapControlsActOnTheMapAndOpenPages()
         {
             using var app = StartAnnaWithFix();

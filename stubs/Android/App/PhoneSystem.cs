@@ -22,7 +22,9 @@ namespace Android.App
         // The app's assembly: the one of the launched activity.
         public static Assembly AppAssembly { get; private set; }
 
-        public static IReadOnlyList<Notification> Notifications => _notifications;
+        // The notifications of services running in the foreground, shown while they run, then the posted ones.
+        public static IReadOnlyList<Notification> Notifications =>
+            _services.Select(s => s.ForegroundNotification).Where(n => n != null).Concat(_notifications).ToList();
 
         public static IReadOnlyList<NotificationChannel> Channels => _channels;
 
