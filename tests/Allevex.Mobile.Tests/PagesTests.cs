@@ -185,7 +185,7 @@ namespace Allevex.Mobile.Tests
             Assert.Contains("label: No places yet", app.WaitFor("page: Places"));
 
             app.Do("tap Add");
-            Assert.Contains("map: Street, centre 51.52,-0.1", app.WaitFor("page: Edit place"));
+            Assert.Contains("page: Edit place", app.WaitFor("map: Street, centre 51.52,-0.1"));
             app.Do("type Place name = School", "tap Save place");
             app.WaitFor("row: School");
             var place = (JObject)JArray.Parse(app.Get(Places)).Single();
@@ -215,7 +215,8 @@ namespace Allevex.Mobile.Tests
         {
             using var app = StartAnnaWithFix();
             app.Do("tap Places", "tap Add");
-            app.WaitFor("page: Edit place");
+            // The editor has placed its map at the fix.
+            app.WaitFor("map: Street, centre 51.52,-0.1");
             // What a pinch on the map does.
             FormsHost.Invoke(() => ShownMap().MoveToRegion(MapSpan.FromCenterAndRadius(new Position(51.5, -0.1), Distance.FromMeters(radius))));
 
