@@ -83,6 +83,13 @@ namespace Allevex.Mobile.Tests
             try
             {
                 app.WaitFor("Cara");
+                // The server cannot be reached: the user is told that the panic was not sent.
+                app.StopServer();
+                app.Do("tap Panic");
+                Assert.Contains("message: Something went wrong while contacting the server.", app.WaitFor("alert: Panic wasn't sent"));
+                app.Do("answer OK");
+                app.StartServer();
+
                 app.Do("tap Panic");
                 var screen = app.WaitFor("alert: Panic sent");
                 Assert.Contains("message: Your family has been told where you are.", screen);
@@ -102,6 +109,12 @@ namespace Allevex.Mobile.Tests
             using var app = AppRun.Start(joinedAs: AppRun.AnnaId);
             app.WaitFor("marker: Cara");
             Assert.Contains("info window: Cara", app.Do("marker Cara", "screen"));
+
+            // A plain pin has no custom pin: its window shows its label, and touching it opens nothing.
+            var (map, _) = FormsHost.Maps.Single();
+            FormsHost.Invoke(() => map.Pins.Add(new Pin { Label = "Meeting point", Position = new Position(51.5, -0.1) }));
+            Assert.Contains("info window: Meeting point", app.Do("marker Meeting point", "screen"));
+            Assert.Equal("", app.Do("tap Meeting point"));
         }
 
         [Fact]
@@ -252,7 +265,7 @@ namespace Allevex.Mobile.Tests
         }
 
         [Fact]
-        public void RegionCentresOnThePinsWithAMargin()
+        public void RegionCentresOnThePinsAndSpansTheirDiagonal()
         {
             var (empty, emptyRadius) = DistanceCalculator.CalculateRegion(Enumerable.Empty<Position>());
             Assert.Equal(new Position(0, 0), empty);
@@ -260,8 +273,8 @@ namespace Allevex.Mobile.Tests
 
             var (centre, radius) = DistanceCalculator.CalculateRegion(new[] { new Position(0, 0), new Position(2, 0), new Position(1, 1) });
             Assert.Equal(new Position(1, 0.5), centre);
-            // 1.2 times half the diagonal of the box (0,0)-(2,1): about 1.2 * 77.2 miles.
-            Assert.Equal(92.6, radius, 1);
+            // The great-circle diagonal of the box (0,0)-(2,1) on a 3956-mile earth.
+            Assert.Equal(154.4, radius, 1);
         }
     }
 }

@@ -64,6 +64,17 @@ namespace Allevex.Mobile.Tests
         }
 
         [Fact]
+        public void CodeCheckThatCannotReachTheServerShowsItsError()
+        {
+            using var app = AppRun.Start();
+            app.StopServer();
+            app.Do("tap Join your family", "type Enter your group code = " + AppRun.FamilyCode, Confirm);
+
+            var screen = app.WaitFor("alert: Error");
+            Assert.Contains("message: Something went wrong while contacting the server.", screen);
+        }
+
+        [Fact]
         public void KeptFamilyCodeFillsTheField()
         {
             using var app = AppRun.Start(start: false);

@@ -63,7 +63,7 @@ namespace Allevex.Mobile.Tests
         public void LocationHistoryOfMemberWithoutFixesSaysSo()
         {
             using var app = AppRun.Start(joinedAs: AppRun.AnnaId, start: false);
-            AddMember("Dan");
+            var dan = AddMember("Dan");
             app.Phone.Start(app.Data);
             app.WaitFor("row: Dan |");
 
@@ -71,6 +71,14 @@ namespace Allevex.Mobile.Tests
             var screen = app.WaitFor("page: Location history");
             Assert.Contains("label: Dan", screen);
             Assert.Contains("label: No locations recorded for this day", screen);
+
+            // A fix arrives: once pulled, the stay is listed and the banner is gone.
+            var now = DateTime.UtcNow.ToString("o");
+            AppRun.Send(HttpMethod.Post, "api/Device/location", $"[{{\"DeviceId\":\"{dan}\",\"Lat\":51.53,\"Lng\":-0.12,\"Timestamp\":\"{now}\",\"ReadTime\":\"{now}\",\"BatteryLevel\":77,\"Place\":\"Kings Cross\"}}]");
+            app.Do("pull");
+            screen = AppRun.Poll(() => app.Screen, s => s.Contains("Near Kings Cross") && !s.Contains("No locations recorded"));
+            Assert.Contains("Near Kings Cross", screen);
+            Assert.DoesNotContain("No locations recorded", screen);
         }
 
         [Fact]

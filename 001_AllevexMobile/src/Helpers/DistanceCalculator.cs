@@ -59,9 +59,9 @@ namespace Allevex.Mobile.Helpers
                 radius = EarthRadiusInKilometers;
             }
 
-            // Haversine distance scaled by 1.2; the Min(1, ...) keeps Asin's argument in range
-            // when rounding pushes it just above 1.
-            return radius * 1.2 *
+            // Haversine distance; the Min(1, ...) keeps Asin's argument in range when rounding
+            // pushes it just above 1.
+            return radius * 2 *
                 Math.Asin(Math.Min(1, Math.Sqrt((Math.Pow(Math.Sin(DiffRadian(lat1, lat2) / 2.0), 2.0) +
                                                  Math.Cos(ToRadian(lat1)) * Math.Cos(ToRadian(lat2)) *
                                                  Math.Pow(Math.Sin(DiffRadian(lng1, lng2) / 2.0), 2.0)))));

@@ -64,9 +64,10 @@ namespace Allevex.Mobile.PopupViews
 			return !IsBusy;
 		}
 		
+		// True keeps the popup open: back closes it only while no send is in progress.
 		protected override bool OnBackButtonPressed()
 		{
-			return !IsBusy;
+			return IsBusy;
 		}
 
 		private async void SendLocations(object sender, EventArgs e)

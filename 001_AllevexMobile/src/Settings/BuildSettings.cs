@@ -19,11 +19,9 @@ namespace Allevex.Mobile.Settings
         public static string AppCenterApiKeyIos => GetEnvItem(AppCenterApiKeyiOSConfig);
 
         /// <summary>
-        /// True only when ReleaseEnv contains uppercase letters, because ToLower then changes it.
-        /// With "release" it is false, so this does not follow the debug/release choice GetEnvItem
-        /// makes.
+        /// True when ReleaseEnv is the debug setting, the same choice GetEnvItem makes.
         /// </summary>
-        public static bool IsDebug => (ReleaseEnv.ToLower() != ReleaseEnv);
+        public static bool IsDebug => (ReleaseEnv.ToLower() == DebugEnv);
 
         /*
         * Values below

@@ -334,13 +334,18 @@ namespace Allevex.Mobile.ViewModels
                     return;
                 }
 
-                await _deviceNotification.NotifyGroup(new DeviceGroupNotificationModel
+                var sent = await _deviceNotification.NotifyGroup(new DeviceGroupNotificationModel
                 {
                     SourceDeviceId = _settings.DeviceId,
                     TargetFamilyId = _settings.FamilyId,
                     Title = i18n.Home.PanicNotificationTitle,
                     Body = string.Format(i18n.Home.PanicNotificationBody, _settings.DeviceName, lastknownLoc.Place, lastknownLoc.ReadTime)
                 });
+                if (!sent.IsSuccess)
+                {
+                    await _dialog.Alert(i18n.Home.PanicWasntSend, sent.Message);
+                    return;
+                }
                 await _dialog.Alert(i18n.Home.PanicSentTitle, i18n.Home.PanicSentBody);
             }
             catch (Exception ex)
@@ -349,6 +354,7 @@ namespace Allevex.Mobile.ViewModels
                 {
                     { "Where", "Home.PanicClicked" }
                 });
+                await _dialog.Alert(i18n.Home.PanicWasntSend, i18n.Global.SomethingWentWrong);
             }
         }
         public async Task AlternatePermissionFlow()

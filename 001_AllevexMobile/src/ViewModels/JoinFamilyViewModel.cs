@@ -1,4 +1,5 @@
 using System;
+using System.Net;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using Allevex.Mobile.Services.DeviceGroup;
@@ -34,8 +35,9 @@ namespace Allevex.Mobile.ViewModels
         }
 
         /// <summary>
-        /// Three outcomes: code exists goes on to naming the device, code known missing shows the
-        /// incorrect-code alert, anything else shows the service message.
+        /// Three outcomes: code exists goes on to naming the device, code known missing (answered
+        /// false or not found) shows the incorrect-code alert, anything else, such as a network or
+        /// server error, shows the service message.
         /// </summary>
         private async Task JoinFamilyAsync()
         {
@@ -46,7 +48,7 @@ namespace Allevex.Mobile.ViewModels
                 // The code is passed on as a query parameter so the next page receives it.
                 await Shell.Current.GoToAsync($"NameDevicePage?familyCode={FamilyCode}");
             }
-            else if (result.Data == false)
+            else if (result.IsSuccess || result.Status == HttpStatusCode.NotFound)
             {
                 await _dialog.Alert(i18n.Join.IncorrectCodeTitle, i18n.Join.IncorrectCodeBody, "OK");
             }

@@ -104,9 +104,9 @@ namespace Allevex.Mobile.Views
                 pinIndex++;
 
                 // pinIndex has already been incremented, so this is true on the final location.
-                if (pinIndex == totalPins)
+                if (pinIndex == totalPins && !map.Pins.Contains(pin))
                 {
-                    //Add the last pin no matter what
+                    //Add the last pin unless it is already placed
                     map.Pins.Add(pin);
                 }
             }
@@ -129,10 +129,7 @@ namespace Allevex.Mobile.Views
         {
             await _viewModel.GetLocations();
 
-            if (!_viewModel.Dates.Any())
-            {
-                noLocationsBanner.IsVisible = true;
-            }
+            noLocationsBanner.IsVisible = !_viewModel.Dates.Any();
             
             // Fits the map to every pin placed so far. An empty list falls back to an empty
             // position list.

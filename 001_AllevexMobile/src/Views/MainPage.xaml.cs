@@ -26,7 +26,10 @@ namespace Allevex.Mobile.Views
             if (latestLocation != null)
             {
                 var position = new Position(latestLocation.Lat, latestLocation.Lng);
-                // Frames about a tenth of a mile around the stored position.
+                // Frames about a tenth of a mile around the stored position; the row and map may
+                // have been hidden on an earlier appearance.
+                MainGrid.RowDefinitions[0].Height = 300;
+                LocationMap.IsVisible = true;
                 LocationMap.MoveToRegion(MapSpan.FromCenterAndRadius(position, Distance.FromMiles(0.1)));
             }
             else

@@ -41,9 +41,8 @@ namespace Allevex.Mobile.Services.DeviceGroup
         
         public async Task<ApiResponse<bool>> ValidateGroupCodeExistsAsync(string groupCode)
         {
-            // The code is appended to the path without escaping, so characters such as "/" or "?"
-            // change the route.
-            string url = Controller + "/validate/" + groupCode;
+            // The code is escaped, so characters such as "/" or "?" stay part of it.
+            string url = Controller + "/validate/" + Uri.EscapeDataString(groupCode ?? "");
             return await _http.GetJson<bool>(url);
         }        
     }

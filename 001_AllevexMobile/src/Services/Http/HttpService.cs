@@ -13,46 +13,43 @@ using System.Threading.Tasks;
 namespace Allevex.Mobile.Services.Http
 {
     /// <summary>
-    /// Wraps one shared HttpClient and turns every outcome, including thrown exceptions, into an
-    /// ApiResponse, so callers check Status and Message instead of catching.
+    /// Sends over one shared HttpClientHandler and turns every outcome, including thrown exceptions,
+    /// into an ApiResponse, so callers check Status and Message instead of catching.
     /// </summary>
     public class HttpService : IHttpService
     {
         public const string ContentStringJson = "application/json";
-        private static HttpClient _client;
+        private static HttpClientHandler _handler;
         private readonly JsonSerializer _jsonSerializer = new JsonSerializer();
 
         public HttpService()
         {
-            // The client is static and shared by all instances; only the first constructor call
-            // creates it, so later instances reuse the same connection pool and gzip handler.
-            if (_client == null)
+            // The handler is static and shared by all instances; only the first constructor call
+            // creates it, so later instances reuse the same connection pool and gzip handling.
+            if (_handler == null)
             {
-                _client = new HttpClient(
-                    new HttpClientHandler()
-                    {
-                        AutomaticDecompression = DecompressionMethods.GZip
-                    }
-                );
+                _handler = new HttpClientHandler()
+                {
+                    AutomaticDecompression = DecompressionMethods.GZip
+                };
             }
         }
 
         private async Task<ApiResponse<T>> HttpRequest<T>(string url, HttpMethod method, string contentType, object postData, IDictionary<string, string> headers = null)
         {
-            // Default headers belong to the shared client, so they are cleared and rebuilt on
-            // every call; two overlapping requests can overwrite each other's headers.
-            _client.DefaultRequestHeaders.Clear();
+            // Each request has its own client over the shared handler, so overlapping requests keep
+            // their own headers.
+            using var client = new HttpClient(_handler, false);
             if (headers != null)
             {
                 foreach (var h in headers)
                 {
-                    _client.DefaultRequestHeaders.Add(h.Key, h.Value);
+                    client.DefaultRequestHeaders.Add(h.Key, h.Value);
                 }
             }
-            // Accept-Encoding and Accept-Language are added after the clear, so they are sent even
-            // when the caller passes no headers.
-            _client.DefaultRequestHeaders.AcceptEncoding.Add(new StringWithQualityHeaderValue("gzip"));
-            _client.DefaultRequestHeaders.AcceptLanguage.Add(new StringWithQualityHeaderValue(CultureInfo.CurrentUICulture.TwoLetterISOLanguageName));
+            // Accept-Encoding and Accept-Language are sent even when the caller passes no headers.
+            client.DefaultRequestHeaders.AcceptEncoding.Add(new StringWithQualityHeaderValue("gzip"));
+            client.DefaultRequestHeaders.AcceptLanguage.Add(new StringWithQualityHeaderValue(CultureInfo.CurrentUICulture.TwoLetterISOLanguageName));
 
             HttpContent content = null;
             if (postData != null)
@@ -75,32 +72,32 @@ namespace Allevex.Mobile.Services.Http
                 switch (method)
                 {
                     case HttpMethod.Get:
-                        response = await _client.GetAsync(url);
+                        response = await client.GetAsync(url);
                         break;
                     case HttpMethod.Post:
-                        response = await _client.PostAsync(url, content);
+                        response = await client.PostAsync(url, content);
                         break;
                     case HttpMethod.Put:
-                        response = await _client.PutAsync(url, content);
+                        response = await client.PutAsync(url, content);
                         break;
                     case HttpMethod.Delete:
                         // DeleteAsync takes no body, so a DELETE that carries content must be
                         // built as a raw request message.
                         if (postData == null)
                         {
-                            response = await _client.DeleteAsync(url);
+                            response = await client.DeleteAsync(url);
                         }
                         else
                         {
                             var request = new HttpRequestMessage(new System.Net.Http.HttpMethod("DELETE"), url) { Content = content };
-                            response = await _client.SendAsync(request);
+                            response = await client.SendAsync(request);
                         }
                         break;
                     case HttpMethod.Patch:
                         // This HttpClient has no PatchAsync, so PATCH is sent through a hand-built
                         // request message.
                         var patchRequest = new HttpRequestMessage(new System.Net.Http.HttpMethod("PATCH"), url) { Content = content };
-                        response = await _client.SendAsync(patchRequest);
+                        response = await client.SendAsync(patchRequest);
                         break;
                 }
                 if (response != null)
@@ -205,11 +202,11 @@ namespace Allevex.Mobile.Services.Http
             return await HttpRequest<string>(url, HttpMethod.Put, ContentStringJson, putData, headers);
         }
         /// <summary>
-        /// The postData argument is not passed on, so this always sends a DELETE without a body.
+        /// A null postData sends a DELETE without a body.
         /// </summary>
         public async Task<ApiResponse> Delete(string url, object postData, IDictionary<string, string> headers = null)
         {
-            return await HttpRequest<string>(url, HttpMethod.Delete, ContentStringJson, null, headers);
+            return await HttpRequest<string>(url, HttpMethod.Delete, ContentStringJson, postData, headers);
         }
 
         private class ErrorMesage

@@ -22,9 +22,8 @@ namespace Allevex.Mobile.Services.DeviceGroup.Model
                 {
                     if(FromTime.HasValue)
                     {
-                        // This compares the UTC date, so near midnight it can differ from the
-                        // local day shown.
-                        if (FromTime.Value.Date == DateTime.UtcNow.Date)
+                        // Today is the local day, as shown.
+                        if (FromTime.Value.ToLocalTime().Date == DateTime.Now.Date)
                             return string.Format(i18n.Global.NearSince, Place, FromTime.Value.ToLocalTime().ToString("HH:mm"));
                         // Entries from earlier days include the weekday, for example "Monday
                         // 14:05".
