@@ -111,8 +111,8 @@ namespace Allevex.Mobile.Droid.Renderers {
         void OnInfoWindowClick(object sender, GoogleMap.InfoWindowClickEventArgs e) {
             var customPin = GetCustomPin(e.Marker);
             if (customPin == null) {
-                // A marker whose position matches no custom pin throws.
-                throw new Exception("Custom pin not found");
+                // A marker whose position matches no custom pin, such as a plain pin, has no link.
+                return;
             }
 
             if (!string.IsNullOrWhiteSpace(customPin.Url)) {
@@ -129,11 +129,12 @@ namespace Allevex.Mobile.Droid.Renderers {
             if (inflater != null) {
                 Android.Views.View view;
 
-                // Returns null only if no inflater is available.
+                // Returns null if no inflater is available, or for a marker with no custom pin,
+                // such as a plain pin, which keeps the default contents.
                 view = inflater.Inflate(Resource.Layout.MapInfoWindow, null);
                 var customPin = GetCustomPin(marker);
                 if (customPin == null) {
-                    throw new Exception("Custom pin not found");
+                    return null;
                 }                
 
                 var infoTitle = view.FindViewById<TextView>(Resource.Id.InfoWindowTitle);

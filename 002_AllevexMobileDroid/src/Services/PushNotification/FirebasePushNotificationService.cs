@@ -85,8 +85,9 @@ namespace Allevex.Mobile.Droid.Services.PushNotification {
             intent.PutExtra("dynamicLink", dynamicLink);
             intent.AddFlags(ActivityFlags.SingleTop);
 
-            // OneShot lets this intent be sent only once.
-            return PendingIntent.GetActivity(this, 0, intent, PendingIntentFlags.OneShot);
+            // OneShot lets this intent be sent only once. A request code of its own keeps this
+            // notification's extras apart from those of any other shown at the same time.
+            return PendingIntent.GetActivity(this, _random.Next(), intent, PendingIntentFlags.OneShot);
         }
 
         private NotificationManager Manager {
