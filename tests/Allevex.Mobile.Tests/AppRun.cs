@@ -135,6 +135,14 @@ namespace Allevex.Mobile.Tests
             return http.Send(request).EnsureSuccessStatusCode().Content.ReadAsStringAsync().Result;
         }
 
+        /// <summary>Posts the devices' fixes to the server, as their location syncs do; a fix read at time.</summary>
+        public static void PostFixes(params (string DeviceId, double Lat, double Lng, DateTime Time, int BatteryLevel, string Place)[] fixes)
+            => Send(HttpMethod.Post, "api/Device/location", new JArray(fixes.Select(f => new JObject
+            {
+                ["DeviceId"] = f.DeviceId, ["Lat"] = f.Lat, ["Lng"] = f.Lng, ["Timestamp"] = f.Time, ["ReadTime"] = f.Time,
+                ["BatteryLevel"] = f.BatteryLevel, ["Place"] = f.Place
+            })).ToString());
+
         /// <summary>Starts the server stand-in anew, with the run's seed, and waits until it answers.</summary>
         public void StartServer()
         {

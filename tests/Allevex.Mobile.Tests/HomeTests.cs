@@ -64,9 +64,7 @@ namespace Allevex.Mobile.Tests
                 ServerShows(app, Family, "\"Place\":\"Baker Street\"");
                 ServerShows(app, BenNotifications, "\"Action\":\"GetLocations\"");
 
-                var now = DateTime.UtcNow.ToString("o");
-                AppRun.Send(HttpMethod.Post, "api/Device/location",
-                    $"[{{\"DeviceId\":\"{AppRun.BenId}\",\"Lat\":51.51,\"Lng\":-0.16,\"Timestamp\":\"{now}\",\"ReadTime\":\"{now}\",\"BatteryLevel\":30,\"Place\":\"Park Lane\"}}]");
+                AppRun.PostFixes((AppRun.BenId, 51.51, -0.16, DateTime.UtcNow, 30, "Park Lane"));
                 app.Do("pull");
                 app.WaitFor("| 30% | Ben | image: apple24 | Near Park Lane");
             }

@@ -73,8 +73,7 @@ namespace Allevex.Mobile.Tests
             Assert.Contains("label: No locations recorded for this day", screen);
 
             // A fix arrives: once pulled, the stay is listed and the banner is gone.
-            var now = DateTime.UtcNow.ToString("o");
-            AppRun.Send(HttpMethod.Post, "api/Device/location", $"[{{\"DeviceId\":\"{dan}\",\"Lat\":51.53,\"Lng\":-0.12,\"Timestamp\":\"{now}\",\"ReadTime\":\"{now}\",\"BatteryLevel\":77,\"Place\":\"Kings Cross\"}}]");
+            AppRun.PostFixes((dan, 51.53, -0.12, DateTime.UtcNow, 77, "Kings Cross"));
             app.Do("pull");
             screen = AppRun.Poll(() => app.Screen, s => s.Contains("Near Kings Cross") && !s.Contains("No locations recorded"));
             Assert.Contains("Near Kings Cross", screen);
@@ -272,12 +271,8 @@ namespace Allevex.Mobile.Tests
             using var app = AppRun.Start(joinedAs: AppRun.AnnaId);
             var dan = AddMember("Dan");
             var day = DateTime.Today.AddDays(-3);
-            var fixes = new[] { (9.0, "Park"), (12.0, "School"), (23.5, "Park"), (32.0, "Home") }.Select(f =>
-            {
-                var time = day.AddHours(f.Item1).ToUniversalTime().ToString("o");
-                return $"{{\"DeviceId\":\"{dan}\",\"Lat\":51.5,\"Lng\":-0.1,\"Timestamp\":\"{time}\",\"ReadTime\":\"{time}\",\"BatteryLevel\":50,\"Place\":\"{f.Item2}\"}}";
-            });
-            AppRun.Send(HttpMethod.Post, "api/Device/location", $"[{string.Join(",", fixes)}]");
+            AppRun.PostFixes(new[] { (9.0, "Park"), (12.0, "School"), (23.5, "Park"), (32.0, "Home") }
+                .Select(f => (dan, 51.5, -0.1, day.AddHours(f.Item1).ToUniversalTime(), 50, f.Item2)).ToArray());
 
             LocationHistoryViewModel history = null;
             Task load = null;
