@@ -111,7 +111,7 @@ namespace Allevex.Mobile.Tests
             Assert.StartsWith("asked: share Join my family on Allevex | Join my family on Allevex!", shared);
             Assert.Contains(link, shared);
             Assert.Contains("Or use: ABC234", shared);
-            Assert.Contains($"Or use: {supportEmail}", shared);
+            Assert.Contains($"Questions? Write to us at {supportEmail}", shared);
 
             var screen = app.Do("tap Terms", "tap Privacy", "screen");
             Assert.Contains($"asked: open {AppRun.Api}web/terms", screen);

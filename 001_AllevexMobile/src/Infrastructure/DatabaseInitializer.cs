@@ -32,8 +32,9 @@ namespace Allevex.Mobile.Infrastructure
 
         public async Task InitializeAsync()
         {
-            // Runs only on the first launch of each app version; later launches return at once.
-            if (VersionTracking.IsFirstLaunchForCurrentVersion == false)
+            // Runs on the first launch of each app version, and on later launches until the table
+            // has been created for that version.
+            if (VersionTracking.IsFirstLaunchForCurrentVersion == false && Preferences.Get(nameof(DatabaseInitializer), string.Empty) == VersionTracking.CurrentVersion)
             {
                 return;
             }
@@ -45,13 +46,13 @@ namespace Allevex.Mobile.Infrastructure
                         await _sqlite.GetAsyncConnection()
                                      .CreateTableAsync<LocationsTable>()
                             ;
+                        Preferences.Set(nameof(DatabaseInitializer), VersionTracking.CurrentVersion);
                     }
                 );
             }
             catch (Exception ex)
             {
-                // Errors are sent to App Center and not rethrown. Later launches of the same
-                // version skip creation because of the version check above.
+                // Errors are sent to App Center and not rethrown; the next launch tries again.
                 Crashes.TrackError(ex, new Dictionary<string, string> { { "Where", nameof(DatabaseInitializer) } });
             }
         }

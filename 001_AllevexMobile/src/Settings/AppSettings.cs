@@ -56,15 +56,15 @@ namespace Allevex.Mobile.Settings {
 		}
 
 		public string Username {
-			// Credentials go to secure storage, not plain settings; the getter waits synchronously
-			// for the read.
+			// Credentials go to secure storage, not plain settings; the getter and setter wait
+			// synchronously for the read and the write.
 			get => SecureStorage.GetAsync(nameof(Username)).Result;
-			set => SecureStorage.SetAsync(nameof(Username), value);
+			set => SecureStorage.SetAsync(nameof(Username), value).Wait();
 		}
 
 		public string Password {
 			get => SecureStorage.GetAsync(nameof(Password)).Result;
-			set => SecureStorage.SetAsync(nameof(Password), value);
+			set => SecureStorage.SetAsync(nameof(Password), value).Wait();
 		}
 
 		public string PushRegistrationId {

@@ -49,13 +49,14 @@ namespace Allevex.Mobile.ViewModels
         {
             _firebaseAnalyticsService.SendEvent("shared_code", new Dictionary<string, string> { { "code", FamilyCode } });
 
-            // The text is built as: intro line, blank line, invitation link, then lines built with
-            // the ShareText2 format from the code and from the support email.
+            // The text is built as: intro line, blank line, invitation link, then a line built with
+            // the ShareText2 format from the code and one with the ShareText3 format from the
+            // support email.
             var message = new ShareTextRequest
             {
                 Title = string.Format(i18n.Global.ShareTitle, AppName),
                 Subject = string.Format(i18n.Global.ShareTitle, AppName),
-                Text = string.Format(i18n.Global.ShareText1, AppName) + "\n\n " + _settings.InvitationLink + "\n" + string.Format(i18n.Global.ShareText2, FamilyCode) + " \n" + string.Format(i18n.Global.ShareText2, ConfigContainer.Instance.SupportEmail)
+                Text = string.Format(i18n.Global.ShareText1, AppName) + "\n\n " + _settings.InvitationLink + "\n" + string.Format(i18n.Global.ShareText2, FamilyCode) + " \n" + string.Format(i18n.Global.ShareText3, ConfigContainer.Instance.SupportEmail)
             };
 
             await Share.RequestAsync(message);

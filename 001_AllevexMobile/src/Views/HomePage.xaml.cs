@@ -19,6 +19,7 @@ namespace Allevex.Mobile.Views
 	{
 		readonly IPermissionService _permissions;
 		readonly HomeViewModel _viewModel;
+		static App.OnAppResumedHandler _onAppResumed;
 
 		public HomePage()
 		{
@@ -39,13 +40,14 @@ namespace Allevex.Mobile.Views
 				_viewModel = viewModel;
 			}
 
-			// Each HomePage instance adds a handler that is never removed, so permissions are
-			// rechecked (and the banner updated) on every resume, e.g. after returning from the
-			// settings screen.
-			App.OnAppResumed += async (s) =>
+			// Permissions are rechecked (and the banner updated) on every resume, e.g. after
+			// returning from the settings screen; a new HomePage replaces the handler of the last.
+			App.OnAppResumed -= _onAppResumed;
+			_onAppResumed = async (s) =>
 			{
 				await CheckPermissions();
 			};
+			App.OnAppResumed += _onAppResumed;
 		}
 
 		public async Task<bool> CheckPermissions()

@@ -255,6 +255,15 @@ namespace Allevex.Mobile.i18n {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Questions? Write to us at {0}.
+        /// </summary>
+        internal static string ShareText3 {
+            get {
+                return ResourceManager.GetString("ShareText3", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Join my family on {0}.
         /// </summary>
         internal static string ShareTitle {
