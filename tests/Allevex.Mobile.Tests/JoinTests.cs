@@ -19,7 +19,7 @@ namespace Allevex.Mobile.Tests
     {
         private const string Confirm = "tap Your family group"; // the confirm button shows Join.FamilyConfirm
         private const string Product = "allevex_family_monthly";
-        private static readonly string Picture = Path.Combine(AppRun.Root, "002_AllevexMobileDroid/src/Resources/drawable/logo.png");
+        private static readonly string Picture = Path.Combine(AppRun.Root, "src/Allevex.Mobile.Droid/Resources/drawable/logo.png");
 
         [Fact]
         public void FirstStartClearsKeptPreferencesAndShowsLanding()
