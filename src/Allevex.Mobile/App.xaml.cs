@@ -54,9 +54,9 @@ namespace Allevex.Mobile
             Routing.RegisterRoute("PlaceEditPage", typeof(PlaceEditPage));
             Routing.RegisterRoute("PlacesPage", typeof(PlacesPage));
 
-            var _allevexSettings = new AllevexSettings();
+            var allevexSettings = new AllevexSettings();
             // On the first launch ever, OnStart clears kept preferences, so they do not count.
-            if (_allevexSettings.JoinedFamily && !VersionTracking.IsFirstLaunchEver)
+            if (allevexSettings.JoinedFamily && !VersionTracking.IsFirstLaunchEver)
             {
                 // Not awaited, since constructors cannot await. Users outside a family stay on the
                 // first TabBar, LandingPage.

@@ -163,8 +163,8 @@ namespace Allevex.Mobile.Droid.Renderers {
         /// Matches on exact position: when pins share a position, the first in the list wins.
         /// _customPins must already be set.
         /// </summary>
-        CustomPin GetCustomPin(Marker annotation) {
-            var position = new Xamarin.Forms.Maps.Position(annotation.Position.Latitude, annotation.Position.Longitude);
+        CustomPin GetCustomPin(Marker marker) {
+            var position = new Xamarin.Forms.Maps.Position(marker.Position.Latitude, marker.Position.Longitude);
             foreach (var pin in _customPins) {
                 if (pin.Position == position) {
                     return pin;

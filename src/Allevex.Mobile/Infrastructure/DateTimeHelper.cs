@@ -12,10 +12,10 @@ namespace Allevex.Mobile.Infrastructure
             return (int)time.Subtract(UnixEpoch).TotalSeconds;
         }
 
-        public static DateTime FromUnixTimestamp(int unixMilis)
+        public static DateTime FromUnixTimestamp(int unixTimestamp)
         {
             // Reads the value as seconds, e.g. 86400 gives 1970-01-02.
-            return UnixEpoch.AddSeconds(unixMilis);
+            return UnixEpoch.AddSeconds(unixTimestamp);
         }
     }
 }

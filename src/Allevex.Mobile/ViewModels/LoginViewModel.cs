@@ -70,19 +70,19 @@ namespace Allevex.Mobile.ViewModels {
 				await Task.Run(async () => {
 					// 480 checks 250 ms apart is 120 seconds; registration still runs if the id
 					// never arrives.
-					var itt = 0;
+					var iterations = 0;
 
 					while (String.IsNullOrWhiteSpace(AppSettings.PushRegistrationId)) {
 						// Wait a quarter of a second before checking again
 						await Task.Delay(250);
 
 						// Give up after two minutes
-						if (++itt >= 480) {
+						if (++iterations >= 480) {
 							break;
 						}
 					}
 
-					Analytics.TrackEvent("After device actiavtion: RegisterForNotifications", new Dictionary<string, string> { { "IterationsWaited", itt.ToString() } });
+					Analytics.TrackEvent("After device actiavtion: RegisterForNotifications", new Dictionary<string, string> { { "IterationsWaited", iterations.ToString() } });
 					await _deviceService.RegisterForNotifications();
 				});
 

@@ -24,7 +24,7 @@ namespace Allevex.Mobile.ViewModels
         private readonly IPlacesService _placesService;
 
         private IEnumerable<PlaceModel> _places;
-        private bool _noNotifications;
+        private bool _noPlaces;
         private bool _isBusy;
 
         public ICommand AddPlaceClickedCommand { get; }
@@ -83,8 +83,8 @@ namespace Allevex.Mobile.ViewModels
 
         public bool NoPlaces
         {
-            get => _noNotifications;
-            set => SetProperty(ref _noNotifications, value);
+            get => _noPlaces;
+            set => SetProperty(ref _noPlaces, value);
         }
 
         public bool IsBusy

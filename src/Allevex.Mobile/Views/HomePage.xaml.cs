@@ -73,7 +73,7 @@ namespace Allevex.Mobile.Views
             else if(Xamarin.Essentials.DeviceInfo.Platform == Xamarin.Essentials.DevicePlatform.Android &&
                 Xamarin.Essentials.DeviceInfo.Version.Major >= 10)
             {
-                await _permissions.RequestLocationPermissions2();
+                await _permissions.RequestWhenInUseThenAlwaysPermissions();
 			}
             else
             {
@@ -266,9 +266,9 @@ namespace Allevex.Mobile.Views
 			{
 				map.MapType = MapType.Satellite;
 
-				// Only the button for the other map type is shown, so exactly one of SateliteBtn
+				// Only the button for the other map type is shown, so exactly one of SatelliteBtn
 				// and StreetBtn is visible, as set in the XAML.
-				SateliteBtn.IsVisible = false;
+				SatelliteBtn.IsVisible = false;
 				StreetBtn.IsVisible = true;
 			}
 			else
@@ -276,7 +276,7 @@ namespace Allevex.Mobile.Views
 				map.MapType = MapType.Street;
 
 				StreetBtn.IsVisible = false;
-				SateliteBtn.IsVisible = true;
+				SatelliteBtn.IsVisible = true;
 			}
 		}
 	}

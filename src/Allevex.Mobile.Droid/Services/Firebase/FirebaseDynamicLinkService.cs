@@ -70,9 +70,9 @@ namespace Allevex.Mobile.Droid.Services.Firebase {
             builder.BuildDynamicLink();
             // Requests the short link from the Firebase service, which needs a network round trip.
             var shortLinkResult = await builder.BuildShortDynamicLink();
-            var cast = shortLinkResult.JavaCast<IShortDynamicLink>();
+            var shortDynamicLink = shortLinkResult.JavaCast<IShortDynamicLink>();
             // An empty string is returned when the result is not a short link.
-            return cast != null ? cast.ShortLink.ToString() : "";
+            return shortDynamicLink != null ? shortDynamicLink.ShortLink.ToString() : "";
         }
 
         public async Task<UserAttributionModel> GetDeeplink(Uri sourceLink) {
@@ -93,11 +93,11 @@ namespace Allevex.Mobile.Droid.Services.Firebase {
                 var dynamicLinkData =
                     await FirebaseDynamicLinks.Instance.GetDynamicLink(global::Android.Net.Uri.Parse(searchString));
             
-                var fedl = dynamicLinkData.JavaCast<PendingDynamicLinkData>();
+                var pendingDynamicLink = dynamicLinkData.JavaCast<PendingDynamicLinkData>();
                 // If the link does not resolve to a dynamic link, DeepLink stays unset and
                 // IsSuccess false.
-                if (fedl != null) {
-                    result.DeepLink = new Uri(fedl.Link.ToString());
+                if (pendingDynamicLink != null) {
+                    result.DeepLink = new Uri(pendingDynamicLink.Link.ToString());
                     result.IsSuccess = true;
                 }
 

@@ -42,21 +42,21 @@ namespace Allevex.Mobile.Droid.Services.PushNotification {
             return msg.Data.TryGetValue(property, out var str) ? str : null;
         }
 
-        public override void OnMessageReceived(RemoteMessage p0) {
+        public override void OnMessageReceived(RemoteMessage message) {
             // This runs for every message, including ones dropped below for having no body.
             new NotificationReceiveService().ProcessNotification(new NotificationReceiveModel() {
-                Action = GetNotificationProperty(p0, "action"),
-                SourceDeviceId = GetNotificationProperty(p0, "sourceDeviceId")
+                Action = GetNotificationProperty(message, "action"),
+                SourceDeviceId = GetNotificationProperty(message, "sourceDeviceId")
             });
 
             string body;
             string title;
-            if (p0.GetNotification() != null) {
-                body = p0.GetNotification().Body;
-                title = p0.GetNotification().Title;
+            if (message.GetNotification() != null) {
+                body = message.GetNotification().Body;
+                title = message.GetNotification().Title;
             }
             else { //When in BG iOS and Android take the message from Here
-                body = GetNotificationProperty(p0, "message");
+                body = GetNotificationProperty(message, "message");
                 title = "Allevex";
             }
             
@@ -67,7 +67,7 @@ namespace Allevex.Mobile.Droid.Services.PushNotification {
             
             var messageBody = body;
 
-            var dynamicLink = GetNotificationProperty(p0, "dynamicLink");
+            var dynamicLink = GetNotificationProperty(message, "dynamicLink");
             
             ShowNotification(title, messageBody, dynamicLink);
         }
@@ -153,14 +153,14 @@ namespace Allevex.Mobile.Droid.Services.PushNotification {
                 .Build();
         }
 
-        private void SendNotification(Notification nn) {
+        private void SendNotification(Notification notification) {
             if ((int) Build.VERSION.SdkInt < 26) {
                 // A random id gives each notification its own slot, so a new one does not replace
                 // the previous one.
-                NotificationManager.FromContext(this).Notify(_random.Next(), nn);
+                NotificationManager.FromContext(this).Notify(_random.Next(), notification);
             }
             else {
-                Manager.Notify(_random.Next(), nn);
+                Manager.Notify(_random.Next(), notification);
             }
         }
     }

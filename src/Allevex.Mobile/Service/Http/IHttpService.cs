@@ -20,9 +20,9 @@ namespace Allevex.Mobile.Service.Http
         /// </summary>
         /// <param name="url">The full url which returns the API token for login</param>
         /// <param name="username">Username / UserId</param>
-        /// <param name="passowrd">password</param>
+        /// <param name="password">password</param>
         /// <param name="headers">Value for the HTTP Header field\Authorization. E.g. "Basic B81234085008777ABC";</param>
         /// <returns>bearer token</returns>
-        Task<string> GetOAuthTokenAsync(string url, string username, string passowrd, IDictionary<string, string> headers = null);
+        Task<string> GetOAuthTokenAsync(string url, string username, string password, IDictionary<string, string> headers = null);
     }
 }

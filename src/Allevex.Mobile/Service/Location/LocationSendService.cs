@@ -70,8 +70,8 @@ namespace Allevex.Mobile.Service.Location
         {
             // TimeZone is the local UTC offset cast to whole hours. The cast truncates, so +5:30
             // becomes 5 and −3:30 becomes −3.
-            var serverTime = DateTime.Now;
-            var span = TimeZoneInfo.Local.GetUtcOffset(serverTime);
+            var now = DateTime.Now;
+            var span = TimeZoneInfo.Local.GetUtcOffset(now);
             var locs = new LocationsModel {
                 DeviceId = _settings.DeviceId,
                 UserId = _settings.UserId,

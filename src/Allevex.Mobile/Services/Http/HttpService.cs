@@ -131,7 +131,7 @@ namespace Allevex.Mobile.Services.Http
                         // parsed; any other failure body is replaced by the HTTP reason phrase.
                         if (message.Contains("{\"error\":\""))
                         {
-                            message = JsonConvert.DeserializeObject<ErrorMesage>(message).Error;
+                            message = JsonConvert.DeserializeObject<ErrorMessage>(message).Error;
                         }
                         else
                         {
@@ -209,7 +209,7 @@ namespace Allevex.Mobile.Services.Http
             return await HttpRequest<string>(url, HttpMethod.Delete, ContentStringJson, postData, headers);
         }
 
-        private class ErrorMesage
+        private class ErrorMessage
         {
             public string Error { get; set; }
         }

@@ -10,7 +10,7 @@ namespace Allevex.Mobile.Services.Permission
         /// </summary>
         Task<bool> CheckLocationWhenInUsePermissions();
         Task<bool> RequestLocationPermissions();
-        Task<bool> RequestLocationPermissions2();
+        Task<bool> RequestWhenInUseThenAlwaysPermissions();
         void OpenPermissionSettings();
     }
 }

@@ -48,7 +48,7 @@ namespace Allevex.Mobile.Services.Permission
             AppInfo.ShowSettingsUI();
         }
 
-        public async Task<bool> RequestLocationPermissions2()
+        public async Task<bool> RequestWhenInUseThenAlwaysPermissions()
         {
             var status = await Permissions.CheckStatusAsync<Permissions.LocationWhenInUse>();
 
@@ -65,9 +65,9 @@ namespace Allevex.Mobile.Services.Permission
             // This value is read but not used.
             var permissionRationale = Permissions.ShouldShowRationale<Permissions.LocationAlways>();
 
-            var status2 = await Permissions.RequestAsync<Permissions.LocationAlways>();
+            var alwaysStatus = await Permissions.RequestAsync<Permissions.LocationAlways>();
 
-            if (status2 == PermissionStatus.Granted) 
+            if (alwaysStatus == PermissionStatus.Granted) 
                 return true;
             return false;
         }
