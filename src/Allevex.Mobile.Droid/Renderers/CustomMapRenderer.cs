@@ -101,7 +101,6 @@ namespace Allevex.Mobile.Droid.Renderers {
                 }
             }
             catch {
-                var colour = allevexPin.Colour;
                 marker.SetIcon(BitmapDescriptorFactory.DefaultMarker(allevexPin.Colour.GetHue()));
             }
 

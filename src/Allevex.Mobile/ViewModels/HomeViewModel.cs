@@ -108,19 +108,10 @@ namespace Allevex.Mobile.ViewModels
             if (response.IsSuccess)
             {
                 var deviceTasks = response.Data
-                    .Select((device, index) => (device, index))
-                    .Select(tuple =>
-                    {
-                        var (device, index) = tuple;
-                        return BuildDeviceAsync(device, index);
-                    });
+                    .Select((device, index) => BuildDeviceAsync(device, index));
                 var results = await Task.WhenAll(deviceTasks);
                 // Members that failed to build come back as the server's model.
-                var resultsOrderded = results
-                    .ToList()
-                    .OrderByDescending(p => p.LastUpdate);
-
-                Devices = resultsOrderded;
+                Devices = results.OrderByDescending(p => p.LastUpdate);
                 IsLoading = false;
 
                 // The server list is the source of truth for membership: if this device's id is
@@ -175,7 +166,7 @@ namespace Allevex.Mobile.ViewModels
 
                 var deviceModel = new DeviceModel
                 {
-                    Color = (System.Drawing.Color)ColourList.Colours[(int)(index % ColourList.Colours.Count)],
+                    Color = ColourList.Colours[index % ColourList.Colours.Count],
                     Image = await photoTask,
                     Id = device.Id,
                     LastestAppVersion = device.LastestAppVersion,

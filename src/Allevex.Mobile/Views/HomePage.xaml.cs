@@ -196,9 +196,8 @@ namespace Allevex.Mobile.Views
 		//show it on the map
 		private void MoveToDevicePin(object sender, ItemTappedEventArgs e)
 		{
-			// e is already ItemTappedEventArgs; a tapped item that is not a DeviceModel gives null
-			// and is ignored.
-			var device = ((ItemTappedEventArgs)e).Item as DeviceModel;
+			// A tapped item that is not a DeviceModel gives null and is ignored.
+			var device = e.Item as DeviceModel;
 
 			//if the device is not null, and they have out a location
 			//move the map to that location
@@ -209,7 +208,7 @@ namespace Allevex.Mobile.Views
 				{
 					//move the map
 					map.MoveToRegion(MapSpan.FromCenterAndRadius(
-							(new Position(device.CustomPin.Position.Latitude, device.CustomPin.Position.Longitude)), Distance.FromKilometers(1)));
+							device.CustomPin.Position, Distance.FromKilometers(1)));
 				}
 			}
 		}

@@ -65,11 +65,9 @@ namespace Allevex.Mobile.Droid.Services.PushNotification {
                 return;
             }
             
-            var messageBody = body;
-
             var dynamicLink = GetNotificationProperty(message, "dynamicLink");
             
-            ShowNotification(title, messageBody, dynamicLink);
+            ShowNotification(title, body, dynamicLink);
         }
 
         private void ShowNotification(string messageTitle, string messageBody, string dynamicLink) {

@@ -86,8 +86,7 @@ namespace Allevex.Mobile.Service.Location
                     locs
                 );
 
-                var locationCount = locations.Count();
-                Analytics.TrackEvent($"LocationSend: Sent {locationCount}");
+                Analytics.TrackEvent($"LocationSend: Sent {locations.Count()}");
 
                 return true;
             } catch( Exception ex) {

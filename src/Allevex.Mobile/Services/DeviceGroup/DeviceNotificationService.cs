@@ -24,13 +24,11 @@ namespace Allevex.Mobile.Services.DeviceGroup
         public async Task<ApiResponse> NotifyGroup(System.Guid deviceId, NotificationAction action) {
             // The action goes in the query string through its ToString form, and no body is
             // posted.
-            var response = await _http.PostJson($"{DeviceApiUrl}DeviceNotification/notifygroup?deviceId={deviceId}&a={action}", null);
-            return response;
+            return await _http.PostJson($"{DeviceApiUrl}DeviceNotification/notifygroup?deviceId={deviceId}&a={action}", null);
         }
 
         public async Task<ApiResponse> NotifyGroup(DeviceGroupNotificationModel model) {
-            var response = await _http.PostJson($"{DeviceApiUrl}DeviceNotification/notify", model);
-            return response;
+            return await _http.PostJson($"{DeviceApiUrl}DeviceNotification/notify", model);
         }
 
         /// <summary>
@@ -38,8 +36,7 @@ namespace Allevex.Mobile.Services.DeviceGroup
         /// uses.
         /// </summary>
         public async Task<ApiResponse<IEnumerable<NotificationModel>>> GetNotifications(System.Guid groupId, System.Guid deviceId) {
-            var response = await _http.GetJson<IEnumerable<NotificationModel>>($"{DeviceApiUrl}DeviceNotification/notifications?fId={groupId}&dId={deviceId}");
-            return response;
+            return await _http.GetJson<IEnumerable<NotificationModel>>($"{DeviceApiUrl}DeviceNotification/notifications?fId={groupId}&dId={deviceId}");
         }
     }
 }

@@ -18,26 +18,22 @@ namespace Allevex.Mobile.Services.DeviceGroup
         string DeviceUrl => $"{ConfigContainer.Instance.DeviceUrl}Device";
 
         public async Task<ApiResponse<IEnumerable<DeviceModel>>> GetDevices(Guid groupId) {
-            var response = await _http.GetJson<IEnumerable<DeviceModel>>($"{DeviceUrl}?fId={groupId}");
-            return response;
+            return await _http.GetJson<IEnumerable<DeviceModel>>($"{DeviceUrl}?fId={groupId}");
         }
 
         public async Task<ApiResponse<FamilyIdDeviceIdModel>> CreateDevice(CreateDeviceModel model) {
-            var response = await _http.PostJson<FamilyIdDeviceIdModel>(DeviceUrl, model);
-            return response;
+            return await _http.PostJson<FamilyIdDeviceIdModel>(DeviceUrl, model);
         }
 
         public async Task<ApiResponse> EditDevice(DeviceEditModel model) {
             // The response is typed as FamilyIdDeviceIdModel, but callers only get the untyped
             // ApiResponse.
-            var response = await _http.PatchJson<FamilyIdDeviceIdModel>(DeviceUrl, model);
-            return response;
+            return await _http.PatchJson<FamilyIdDeviceIdModel>(DeviceUrl, model);
         }
 
         public async Task<ApiResponse> DeleteDevice(Guid groupId, Guid deviceId) {
             // Delete needs both ids: fId for the group and dId for the device.
-            var response = await _http.Delete($"{DeviceUrl}?fId={groupId}&dId={deviceId}");
-            return response;
+            return await _http.Delete($"{DeviceUrl}?fId={groupId}&dId={deviceId}");
         }
 
 

@@ -62,9 +62,6 @@ namespace Allevex.Mobile.Services.Permission
                 return false;
             }
 
-            // This value is read but not used.
-            var permissionRationale = Permissions.ShouldShowRationale<Permissions.LocationAlways>();
-
             var alwaysStatus = await Permissions.RequestAsync<Permissions.LocationAlways>();
 
             if (alwaysStatus == PermissionStatus.Granted) 
