@@ -27,9 +27,9 @@ namespace Allevex.Mobile.Droid.Services.Firebase {
             // its default.
             if (meta != null) {
                 builder.SetSocialMetaTagParameters(new DynamicLink.SocialMetaTagParameters.Builder()
-                    .SetTitle(meta?.Title ?? "Join Numerous")
-                    .SetDescription(meta?.Description ?? "Unlock the power of your data.")
-                    .SetImageUrl(global::Android.Net.Uri.Parse(meta?.ImageUrl ?? "https://cdn.app.example/mobile-assets/GraphicWelcome.png"))
+                    .SetTitle(meta?.Title ?? FirebaseHelper.SocialMetaTagDefaultTitle)
+                    .SetDescription(meta?.Description ?? FirebaseHelper.SocialMetaTagDefaultDescription)
+                    .SetImageUrl(global::Android.Net.Uri.Parse(meta?.ImageUrl ?? FirebaseHelper.SocialMetaTagDefaultImageUrl))
                     .Build());
             }
 

@@ -45,8 +45,8 @@ namespace Allevex.Mobile.Droid.Services.PushNotification {
         public override void OnMessageReceived(RemoteMessage message) {
             // This runs for every message, including ones dropped below for having no body.
             new NotificationReceiveService().ProcessNotification(new NotificationReceiveModel() {
-                Action = GetNotificationProperty(message, "action"),
-                SourceDeviceId = GetNotificationProperty(message, "sourceDeviceId")
+                Action = GetNotificationProperty(message, NotificationProperties.Action),
+                SourceDeviceId = GetNotificationProperty(message, NotificationProperties.SourceDeviceId)
             });
 
             string body;
@@ -65,7 +65,7 @@ namespace Allevex.Mobile.Droid.Services.PushNotification {
                 return;
             }
             
-            var dynamicLink = GetNotificationProperty(message, "dynamicLink");
+            var dynamicLink = GetNotificationProperty(message, NotificationProperties.DynamicLink);
             
             ShowNotification(title, body, dynamicLink);
         }
@@ -80,7 +80,7 @@ namespace Allevex.Mobile.Droid.Services.PushNotification {
             var intent = new Intent(this, typeof(MainActivity));
             // The extra is put even when dynamicLink is null. SingleTop delivers the tap to a
             // MainActivity already at the top instead of stacking a new one.
-            intent.PutExtra("dynamicLink", dynamicLink);
+            intent.PutExtra(NotificationProperties.DynamicLink, dynamicLink);
             intent.AddFlags(ActivityFlags.SingleTop);
 
             // OneShot lets this intent be sent only once. A request code of its own keeps this
@@ -102,7 +102,7 @@ namespace Allevex.Mobile.Droid.Services.PushNotification {
         // notification is shown there.
         public void RegisterPushNotificationChannel(NotificationManager manager) {
             // Major version below 26 does not support push notification channels
-            if ((int) Build.VERSION.SdkInt < 26) {
+            if (Build.VERSION.SdkInt < BuildVersionCodes.O) {
                 return;
             }
 
@@ -124,7 +124,7 @@ namespace Allevex.Mobile.Droid.Services.PushNotification {
         // Below API 26 sound and defaults are set on each notification. From 26 on they come from
         // the channel.
         private Notification BuildNotification(string title, string body, PendingIntent intent) {
-            if ((int) Build.VERSION.SdkInt < 26) {
+            if (Build.VERSION.SdkInt < BuildVersionCodes.O) {
                 var alarmSound = RingtoneManager.GetDefaultUri(RingtoneType.Notification);
 
                 return new Notification.Builder(ApplicationContext)
@@ -152,7 +152,7 @@ namespace Allevex.Mobile.Droid.Services.PushNotification {
         }
 
         private void SendNotification(Notification notification) {
-            if ((int) Build.VERSION.SdkInt < 26) {
+            if (Build.VERSION.SdkInt < BuildVersionCodes.O) {
                 // A random id gives each notification its own slot, so a new one does not replace
                 // the previous one.
                 NotificationManager.FromContext(this).Notify(_random.Next(), notification);
